@@ -32,7 +32,7 @@ public class AdJustProxy : AbstractAnalyticProxy
         base.Init();
         GameObject adjustObj = GameObject.Find("Adjust");
         Adjust adjustsOpbj = adjustObj.GetComponent<Adjust>();
-        DontDestroyOnLoad(adjustsOpbj);
+        GameObject.DontDestroyOnLoad(adjustsOpbj);
         AdjustConfig adjustConfig = null;
 
         Debug.Log("Starting Adjust in normal mode");

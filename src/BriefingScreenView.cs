@@ -95,7 +95,7 @@ public class BriefingScreenView : BasePopupView
         {
             return;
         }
-        m_Preview.setMap(m_CurrentMap);
+        m_Preview.setMap(m_CurrentMap, null);
     }
 
     protected override void PreviewSetup()

@@ -148,7 +148,7 @@ public class DebriefingPopupView : BasePopupView
 			bool flag = GameData.Get().GetLevelStat(GameData.CurrentLevelId) != null;
 			if (flag)
 			{
-				UIViewManager.Instance.PrepareConfirmView(needDeclineButton: false, Loc.Get("ConfirmRestartOfCompletedLevelText"), delegate
+				UIViewManager.Instance.PrepareConfirmView(false, Loc.Get("ConfirmRestartOfCompletedLevelText"), delegate
 				{
 					DoRestartActions();
 				});

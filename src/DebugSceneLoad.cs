@@ -16,6 +16,6 @@ public class DebugSceneLoad : MonoBehaviour {
 	/// Loads by scene name, so "start" must be included in the build.
 	/// </summary>
 	public void GoToStart(){
-		UnityEngine.SceneManagement.SceneManager.LoadScene("start");
+		UnityEngine.SceneManagement.SceneManager.LoadScene(Constants.SceneNames.Start.ToString());
 	}
 }

@@ -287,7 +287,7 @@ public class DetailedLifePanelView : MonoBehaviour, IPointerClickHandler, IEvent
 			return;
 		}
 		canvas.sortingOrder = 9;
-		UIViewManager.Instance.PrepareConfirmView(needDeclineButton: true, Loc.Get("LIFES_FREE_POPUP_MESSAGE"), OnConfirmCallback, needExtraIcon: false, null, OnCancelCallback);
+		UIViewManager.Instance.PrepareConfirmView(true, Loc.Get("LIFES_FREE_POPUP_MESSAGE"), OnConfirmCallback, false, null, OnCancelCallback);
 		UIViewManager.Instance.ShowScreen(ScreenType.Confirm);
 		Hide();
 	}
@@ -300,7 +300,7 @@ public class DetailedLifePanelView : MonoBehaviour, IPointerClickHandler, IEvent
 		{
 			UIViewManager.Instance.TopScreen.Close();
 		}
-		AdProxy.Instance.ShowRewardedVideo("DetailedLifePanel", isPreLoadNeeded: true, OnRewardedVideoShown);
+		AdProxy.Instance.ShowRewardedVideo("DetailedLifePanel", true, OnRewardedVideoShown);
 	}
 
 	private void OnCancelCallback()
@@ -310,7 +310,7 @@ public class DetailedLifePanelView : MonoBehaviour, IPointerClickHandler, IEvent
 
 	private void OnAdShown()
 	{
-		UIViewManager.Instance.PrepareConfirmView(needDeclineButton: true, Loc.Get("LIFES_FREE_POPUP_MESSAGE_GOT_LIFE"), null, needExtraIcon: true, heartIcon);
+		UIViewManager.Instance.PrepareConfirmView(true, Loc.Get("LIFES_FREE_POPUP_MESSAGE_GOT_LIFE"), null, true, heartIcon);
 		UIViewManager.Instance.ShowScreen(ScreenType.Confirm);
 	}
 

@@ -266,7 +266,7 @@ public class GameManager : MonoBehaviour
 				GameMap map = gameGrid.CurrentMap;
 
 				for (int i = 0; i < map.Effectors.Length; i++) {
-						GridEffector item = (GridEffector)map.Effectors.GetValue(i);
+						var item = map.Effectors[i];
 						GridEvent gEvent = gridEventFactory.GetGridEvent(gameGrid, map, item, i, 0);
 						if (gEvent != null) {
 								gTimer.AddEvent(gEvent);
@@ -863,7 +863,7 @@ public class GameManager : MonoBehaviour
 			// nextLevelId is CurrentLevelId + 1, so it equals -1 only when CurrentLevelId is -2.
 			if (nextLevelId == -1) {
 				GameData.CurrentLevelId = 0;
-				UnityEngine.SceneManagement.SceneManager.LoadScene("map");
+				UnityEngine.SceneManagement.SceneManager.LoadScene(UIViewManager.MainMenu);
 				yield break;
 			}
 
@@ -892,7 +892,7 @@ public class GameManager : MonoBehaviour
 			showOrHideViaAnimator(bottomMenuBlock, false, true);
 
 			yield return GlobalActions._wait1dot5Seconds;
-			UnityEngine.SceneManagement.SceneManager.LoadScene("map");
+			UnityEngine.SceneManagement.SceneManager.LoadScene(UIViewManager.MainMenu);
 			yield break;
 		}
 

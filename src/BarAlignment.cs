@@ -1,0 +1,5 @@
+public enum BarAlignment
+{
+    Top,
+    Bottom
+}

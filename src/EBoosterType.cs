@@ -1,0 +1,8 @@
+public enum EBoosterType
+{
+    Unknown,
+    Undo,
+    Demolisher,
+    FrostX1,
+    Chameleon
+}

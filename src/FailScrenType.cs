@@ -1,0 +1,5 @@
+public enum FailScrenType
+{
+    Type1,
+    Type2
+}

@@ -1,0 +1,30 @@
+// Stand-in for the OneSignal push SDK: logs registration, tags and posts; a posted notification reaches
+// this device's handler, as it would when the post targets the player.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static class OneSignal
+{
+	public delegate void NotificationReceived(string message, Dictionary<string, object> additionalData, bool isActive);
+
+	static NotificationReceived s_Received;
+
+	public static void Init(string appId, string googleProjectNumber, NotificationReceived inNotificationDelegate, bool autoRegister)
+	{
+		s_Received = inNotificationDelegate;
+		Debug.Log("OneSignal: init " + appId + (autoRegister ? ", registering" : ""));
+	}
+
+	public static void RegisterForPushNotifications() => Debug.Log("OneSignal: register for push notifications");
+
+	public static void SendTags(IDictionary<string, string> tags) =>
+		Debug.Log("OneSignal: tags " + string.Join(", ", tags.Select(t => t.Key + "=" + t.Value)));
+
+	public static void PostNotification(Dictionary<string, object> data)
+	{
+		string message = string.Join(", ", data.Select(d => d.Key + "=" + d.Value));
+		Debug.Log("OneSignal: post notification " + message);
+		s_Received?.Invoke(message, data, true);
+	}
+}
