@@ -1,0 +1,132 @@
+// The typed commands of the host: tap, swipe, key, wait, pause/resume, offline, ads, show, quit.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public class Commands
+	{
+		readonly TextWriter m_Out;
+
+		public Commands(TextWriter output)
+		{
+			m_Out = output;
+		}
+
+		/// <summary>Runs one command line; false when the host should stop.</summary>
+		public bool Run(string line)
+		{
+			var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#"))
+				return true;
+			string arg = words.Length > 1 ? words[1] : string.Empty;
+			switch (words[0])
+			{
+				case "tap":
+					var target = Find(string.Join(" ", words.Skip(1)));
+					if (target == null)
+						m_Out.WriteLine("no such object on screen: " + string.Join(" ", words.Skip(1)));
+					else
+						HostRuntime.Tap(target);
+					break;
+				case "swipe":
+					if (words.Length < 4 || (arg != "row" && arg != "col"))
+					{
+						m_Out.WriteLine("usage: swipe row|col INDEX STEPS");
+						return true;
+					}
+					Swipe.Do(arg == "row", int.Parse(words[2]), int.Parse(words[3]));
+					break;
+				case "key":
+					if (arg != "escape")
+					{
+						m_Out.WriteLine("usage: key escape");
+						return true;
+					}
+					Input.SetKey(KeyCode.Escape, true);
+					HostRuntime.RunFrame();
+					Input.SetKey(KeyCode.Escape, false);
+					break;
+				case "wait":
+					HostRuntime.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+					return true;
+				case "pause":
+				case "resume":
+					HostRuntime.SetPaused(words[0] == "pause");
+					break;
+				case "offline":
+					Application.SetInternetReachable(arg != "on");
+					break;
+				case "ads":
+					IronSource.AdsAvailable = arg != "off";
+					break;
+				case "show":
+					m_Out.Write(Show());
+					return true;
+				case "quit":
+					return false;
+				default:
+					m_Out.WriteLine("unknown command: " + words[0]);
+					return true;
+			}
+			HostRuntime.RunFor(HostGame.StepSeconds);
+			return true;
+		}
+
+		/// <summary>The object of that name on screen; the newest one wins (the top popup).</summary>
+		public static GameObject Find(string name)
+		{
+			return HostRuntime.AllObjects().LastOrDefault(o => o.name == name && o.activeInHierarchy);
+		}
+
+		/// <summary>What the screen would show, as text.</summary>
+		public static string Show()
+		{
+			var sb = new StringBuilder();
+			sb.AppendLine("scene: " + SceneManager.GetActiveScene().name);
+			var ui = UIViewManager.Instance;
+			if (ui != null)
+			{
+				var stack = (IList)typeof(UIViewManager).GetField("m_UIScreenStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ui);
+				sb.AppendLine("popups: " + string.Join(" > ", stack.Cast<BasePopupView>().Select(p => p.Type.ToString())));
+			}
+			sb.AppendLine("texts:");
+			foreach (var o in HostRuntime.AllObjects().Where(o => o.activeInHierarchy))
+			{
+				string text = o.GetComponent<Text>()?.text ?? o.GetComponent<UILabel>()?.text;
+				if (!string.IsNullOrEmpty(text))
+					sb.AppendLine("  " + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + ": " + text.Replace("\n", " | "));
+			}
+			var grid = GameGrid.Instance;
+			if (grid != null && grid.CurrentMap != null)
+			{
+				sb.AppendLine("board (row: chip ids by column, * = obstacle, . = empty):");
+				for (int y = grid.Height - 1; y >= 0; y--)
+				{
+					sb.Append(y.ToString().PadLeft(3) + ":");
+					for (int x = 0; x < grid.Width; x++)
+					{
+						string cell = grid.IsTileEmpty(x, y) ? "." : grid.GetTilesId(x, y).ToString();
+						if (grid.IsTileHasEnemy(x, y))
+							cell += "*";
+						sb.Append(cell.PadLeft(4));
+					}
+					sb.AppendLine();
+				}
+				if (GameManager.Instance != null)
+					sb.AppendLine("moves left: " + GameManager.Instance.MovesLeft + (grid.IsCompleted() ? " (picture complete)" : ""));
+			}
+			var data = GameData.Get();
+			sb.AppendLine("lives: " + data.PlayerLives.LivesCount + (data.PlayerLives.IsUserHasUnlimitedLives ? " (unlimited)" : "") + ", carrots: " + data.Carrots);
+			return sb.ToString();
+		}
+	}
+}

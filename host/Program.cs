@@ -1,0 +1,27 @@
+// The start: loads the Start scene and runs frames of 1/60 s, reading typed commands (README lists them).
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+			var commands = new Commands(Console.Out);
+			HostGame.Boot();
+			HostGame.Start();
+			string line;
+			while ((line = input.ReadLine()) != null)
+			{
+				if (!commands.Run(line))
+					break;
+			}
+			HostRuntime.Quit();
+			return 0;
+		}
+	}
+}
