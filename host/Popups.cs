@@ -142,7 +142,8 @@ namespace Host
 			foreach (var item in new[] { PurchaseItem.carrot005, PurchaseItem.carrot025, PurchaseItem.carrot050, PurchaseItem.lives_unlim_24, PurchaseItem.no_ads })
 			{
 				string id = item.ToString();
-				var button = Btn("Buy_" + id, go, () => view.DoBuy(id));
+				var button = Btn("Buy_" + id, go);
+				button.onClick.AddListener(Add<ProductButton>(button.gameObject, ("shop", view), ("productId", id)).Buy);
 				Add<LocalizePrice>(Label("Price", button.gameObject).gameObject, ("productID", id));
 			}
 			Btn("RestoreButton", go, view.DoRestorePurchases);

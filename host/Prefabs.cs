@@ -83,9 +83,20 @@ namespace Host
 			if (hidden)
 			{
 				var enemy = Obj("enemy", go, false);
-				Add<DOTweenAnimation>(enemy, ("id", "Enemy_Hide"), ("duration", 0.25f));
-				Add<HiddenEnemyController>(go, ("enemy", enemy), ("hole", Obj("hole", go, false)),
+				var hide = enemy.AddComponent<DOTweenAnimation>();
+				var show = enemy.AddComponent<DOTweenAnimation>();
+				var controller = Add<HiddenEnemyController>(go, ("enemy", enemy), ("hole", Obj("hole", go, false)),
 					("hands", new[] { Obj("hand1", go, false), Obj("hand2", go, false) }));
+				foreach (var (anim, id, scale, done) in new[] { (hide, "Enemy_Hide", 0f, (UnityEngine.Events.UnityAction)controller.DoAfterHide),
+					(show, "Enemy_Show", 1f, controller.DoAfterShow) })
+				{
+					Set(anim, "id", id);
+					Set(anim, "animationType", DOTweenAnimation.AnimationType.Scale);
+					Set(anim, "endValueV3", new Vector3(scale, scale, 1f));
+					Set(anim, "duration", 0.25f);
+					Set(anim, "autoPlay", false);
+					anim.onComplete.AddListener(done);
+				}
 			}
 			if (whale)
 				Add<WhaleMaskController>(go, ("mask", Add<tk2dUIMask>(Obj("mask", go, false))));

@@ -3,15 +3,13 @@ using DG.Tweening;
 using UnityEngine;
 
 /// <summary>
-/// Creature living on empty cells: each turn it swims one cell up, down, left or right, picked at
-/// random among the neighbours that are free now and in the picture and hold no other enemy.
+/// Creature living in the holes of the picture: each turn it swims to another cell picked at random
+/// among those empty now and in the picture and without an enemy.
 /// </summary>
 public class FishEvent : GridEvent
 {
     private const int INITIAL_COUNTDOWN = 1;
     private const float MOVE_DURATION = 0.5f;
-    private static readonly int[] STEP_X = { 1, -1, 0, 0 };
-    private static readonly int[] STEP_Y = { 0, 0, 1, -1 };
 
     protected System.Random generator;
     protected int enemyIndex;
@@ -60,35 +58,33 @@ public class FishEvent : GridEvent
         return pos;
     }
 
-    private bool IsFreeCell(int x, int y)
-    {
-        // Enemy Y and tile rows run in opposite directions.
-        return x >= 0 && y >= 0 && x < Map.width && y < Map.height
-            && Grid.AreCurrentAndInitialTilesEmpty(x, Map.height - y - 1) && !Grid.IsTileHasEnemy(x, y);
-    }
-
     /// <summary>
-    /// With no free neighbour the creature stays and no move callback runs.
+    /// With no free cell the creature stays and no move callback runs.
     /// </summary>
     protected override void DoEventImpl()
     {
-        var steps = new List<int>();
-        for (int i = 0; i < STEP_X.Length; i++)
+        var cells = new List<GameGrid.Point>();
+        for (int y = 0; y < Map.height; y++)
         {
-            if (IsFreeCell(Fish.X + STEP_X[i], Fish.Y + STEP_Y[i]))
+            for (int x = 0; x < Map.width; x++)
             {
-                steps.Add(i);
+                // Enemy Y and tile rows run in opposite directions.
+                if ((x != Fish.X || y != Fish.Y) && Grid.AreCurrentAndInitialTilesEmpty(x, Map.height - y - 1)
+                    && !Grid.IsTileHasEnemy(x, y))
+                {
+                    cells.Add(new GameGrid.Point(x, y));
+                }
             }
         }
 
-        if (steps.Count == 0)
+        if (cells.Count == 0)
         {
             return;
         }
 
-        int step = steps[generator.Next(steps.Count)];
+        GameGrid.Point cell = cells[generator.Next(cells.Count)];
         OnMoveSfx();
-        MoveTo(Fish.X + STEP_X[step], Fish.Y + STEP_Y[step]);
+        MoveTo(cell.X, cell.Y);
     }
 
     /// <summary>
@@ -128,24 +124,24 @@ public class FishEvent : GridEvent
 
     public override void ApplyState(GridEvent source)
     {
-        FishEvent fish = (FishEvent)source;
-        actionsList = fish.actionsList;
-        CurrentCountDown = fish.CurrentCountDown;
-        Destroyed = fish.Destroyed;
-        enemyIndex = fish.enemyIndex;
-        generator = fish.generator;
-        Grid = fish.Grid;
-        IsCyclicEvent = fish.IsCyclicEvent;
-        Map = fish.Map;
-        StartCountDown = fish.StartCountDown;
-        Id = fish.Id;
+        FishEvent other = (FishEvent)source;
+        actionsList = other.actionsList;
+        CurrentCountDown = other.CurrentCountDown;
+        Destroyed = other.Destroyed;
+        enemyIndex = other.enemyIndex;
+        generator = other.generator;
+        Grid = other.Grid;
+        IsCyclicEvent = other.IsCyclicEvent;
+        Map = other.Map;
+        StartCountDown = other.StartCountDown;
+        Id = other.Id;
 
         // As MushroomEvent: the map gets the source's snapshot, this event keeps a fresh copy.
-        if (fish.savedEnemyState == null)
+        if (other.savedEnemyState == null)
         {
-            fish.SaveEnemy();
+            other.SaveEnemy();
         }
-        Map.enemies[enemyIndex] = fish.savedEnemyState;
+        Map.enemies[enemyIndex] = other.savedEnemyState;
         SaveEnemy();
     }
 
@@ -190,11 +186,12 @@ public class FishEvent : GridEvent
     }
 
     /// <summary>
-    /// Placed on a free cell at the start, see GameGridTimer.PrepareEventsStartPositions.
+    /// Starts on its map cell: a shuffled board seldom has a free cell, where
+    /// GameGridTimer.PrepareEventsStartPositions would destroy it.
     /// </summary>
     public override bool IsPlaceAlwaysNeeded()
     {
-        return true;
+        return false;
     }
 
     public override bool IsHidden()

@@ -42,9 +42,7 @@ public class GameData
     /// </summary>
     [JsonProperty] private List<int> carrotLevels = new List<int>();
 
-    /// <summary>
-    /// 0 is on.
-    /// </summary>
+    // Sound settings: 0 is on.
     public int musicEnabled;
     public int sfxEnabled;
     public bool disabledAds;
@@ -67,6 +65,7 @@ public class GameData
     private GameDataRes worldsConfig;
     private GameMap currentMap;
     private int currentMapId;
+    private bool livesTimerResumed;
 
     [JsonIgnore] public bool IsScoreCarrotEarned { get; private set; }
     [JsonIgnore] public bool IsTutorialPassed { get { return tutorialSteps.Contains(TutorialStep.Finished); } }
@@ -91,7 +90,8 @@ public class GameData
 
     /// <summary>
     /// The first call of a run (or after the save folder changed) loads the save or starts a new
-    /// one, counts the launch, applies the sound settings and resumes the lives refill timer.
+    /// one, counts the launch and applies the sound settings. The lives refill timer resumes once
+    /// RemoteConfig, which gives the refill time, is up.
     /// </summary>
     public static GameData Get()
     {
@@ -103,6 +103,10 @@ public class GameData
             instance.launches++;
             instance.ApplyAudio();
             instance.Save();
+        }
+        if (!instance.livesTimerResumed && RemoteConfig.Instance != null)
+        {
+            instance.livesTimerResumed = true;
             instance.PlayerLives.SetRefillTimer();
         }
         return instance;
@@ -178,8 +182,8 @@ public class GameData
     }
 
     /// <summary>
-    /// A registered "GameDataRes" asset, else one world of the files Assets/Levels/level01.json,
-    /// level02.json... up to the first missing number.
+    /// A registered "GameDataRes" asset, else one world of the files Assets/Levels/level_001.json,
+    /// level_002.json... up to the first missing number.
     /// </summary>
     public GameDataRes GetWorldsConfig()
     {
@@ -189,7 +193,7 @@ public class GameData
         {
             var world = new WorldOfMaps { name = "World 1", maps = new List<TextAsset>() };
             TextAsset level;
-            while ((level = Resources.Load("Levels/level" + (world.maps.Count + 1).ToString("D2")) as TextAsset) != null)
+            while ((level = Resources.Load("Levels/level_" + (world.maps.Count + 1).ToString("D3")) as TextAsset) != null)
                 world.maps.Add(level);
             worldsConfig = new GameDataRes { name = "Levels", worlds = new List<WorldOfMaps> { world } };
         }

@@ -36,12 +36,12 @@ public class GameGrid : MonoBehaviour
 	/// <summary>
 	/// The longer side of the board spans this many world units.
 	/// </summary>
-	public const float BOARD_SIZE_UNITS = 4.5f;
+	private const float BOARD_SIZE_UNITS = 4.5f;
 
 	/// <summary>
 	/// A drag locks to a row or a column once it has gone this part of a cell.
 	/// </summary>
-	public const float DRAG_THRESHOLD = 0.25f;
+	private const float DRAG_THRESHOLD = 0.25f;
 
 	private const int MAX_SHUFFLE_ATTEMPTS = 10;
 

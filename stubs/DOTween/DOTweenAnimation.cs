@@ -16,7 +16,7 @@ namespace DG.Tweening
 		public bool autoPlay = true;
 		public UnityEvent onComplete = new UnityEvent();
 
-		Tween m_Tween;
+		[System.NonSerialized] Tween m_Tween;
 
 		/// <summary>Made on first use, paused, so that it reads the fields as the scene or prefab set them.</summary>
 		Tween Tween

@@ -34,7 +34,7 @@ namespace DevToDev
 		public static string ApplicationVersion { get; set; }
 		public static string UserId { get; set; }
 
-		static void Send(string what) => Debug.Log($"DevToDev [{UserId}/{ApplicationVersion}]: {what}");
+		static void Send(string what) => Debug.Log($"DevToDev (user '{UserId}', app {ApplicationVersion}): {what}");
 
 		public static void StartSession() => Send("session start");
 		public static void EndSession() => Send("session end");

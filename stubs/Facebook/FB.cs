@@ -84,7 +84,8 @@ namespace Facebook.Unity
 			callback?.Invoke(result);
 		}
 
-		static string PictureUrl => $"https://graph.facebook.com/{s_Id}/picture?width=128&height=128";
+		// The local player has no picture online, so no request leaves the machine.
+		static string PictureUrl => string.Empty;
 
 		/// <summary>The player that token belongs to (id, name, picture url), or null for a token not in use.</summary>
 		internal static string[] Player(string token) =>

@@ -1,17 +1,15 @@
 // Stand-in for Unity's Animator and legacy Animation: a named state or clip plays for a length of time the host or prefab sets.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 	public struct AnimatorStateInfo
 	{
-		readonly string m_Name;
-
-		internal AnimatorStateInfo(string name, float length, float normalizedTime)
+		internal AnimatorStateInfo(float length, float normalizedTime)
 		{
-			m_Name = name;
 			this.length = length;
 			this.normalizedTime = normalizedTime;
 		}
@@ -20,7 +18,6 @@ namespace UnityEngine
 
 		/// <summary>Reaches 1 when the state has played its length.</summary>
 		public float normalizedTime { get; }
-		public bool IsName(string name) => m_Name == name;
 	}
 
 	/// <summary>Play and SetTrigger start the state of that name (a trigger names its target state); scaled time.</summary>
@@ -44,7 +41,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			float length = m_State != null && m_Lengths.TryGetValue(m_State, out float l) ? l : 0;
-			return new AnimatorStateInfo(m_State, length, length > 0 ? (Time.time - m_Start) / length : 1);
+			return new AnimatorStateInfo(length, length > 0 ? (Time.time - m_Start) / length : 1);
 		}
 	}
 
@@ -64,7 +61,7 @@ namespace UnityEngine
 			get
 			{
 				float t = length > 0 ? (Time.time - m_Start) / length : 1;
-				return wrapMode == WrapMode.Loop ? t % 1 : Mathf.Min(t, 1);
+				return wrapMode == WrapMode.Loop ? t % 1 : Math.Min(t, 1);
 			}
 			set => m_Start = Time.time - value * length;
 		}

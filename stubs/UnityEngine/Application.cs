@@ -9,8 +9,8 @@ namespace UnityEngine
 {
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
-	public enum SystemLanguage { English, Russian, German, French, Spanish, Italian, Unknown }
+	public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android }
+	public enum SystemLanguage { English }
 
 	public static class Application
 	{
@@ -45,7 +45,8 @@ namespace UnityEngine
 		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
 		public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-		public static void LogException(Exception e) => HostRuntime.Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace);
+		public static void LogException(Exception e) =>
+			HostRuntime.Write(LogType.Exception, $"{e.GetType().Name}: {e.Message} ({e.StackTrace?.Split('\n')[0].Trim()})", e.StackTrace);
 	}
 
 	/// <summary>Advanced by HostRuntime.RunFrame: 1/60 s a frame, scaled by timeScale.</summary>
@@ -57,11 +58,9 @@ namespace UnityEngine
 
 		public static float timeScale { get; set; } = 1;
 		public static float deltaTime => Frame * timeScale;
-		public static float unscaledDeltaTime => Frame;
 		public static float smoothDeltaTime => deltaTime;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float time => (float)s_Time;
-		public static float unscaledTime => (float)s_Real;
 		public static float realtimeSinceStartup => (float)s_Real;
 		public static int frameCount { get; private set; }
 

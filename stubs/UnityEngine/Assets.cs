@@ -23,7 +23,9 @@ namespace UnityEngine
 
 	public class Sprite : Object
 	{
-		public Texture2D texture { get; } = new Texture2D(1, 1);
+		public Texture2D texture { get; private set; } = new Texture2D(1, 1);
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
 	}
 
 	public class Material : Object
@@ -32,6 +34,6 @@ namespace UnityEngine
 
 		public Texture mainTexture { get; set; }
 		public void SetColor(string name, Color value) => m_Colors[name] = value;
-		public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color c) ? c : Color.black;
+		public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color c) ? c : default;
 	}
 }

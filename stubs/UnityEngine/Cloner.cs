@@ -41,10 +41,10 @@ namespace UnityEngine
 
 		GameObject Build(GameObject src, Transform parent)
 		{
-			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, m_Active = src.m_Active };
+			var go = new GameObject(src.name) { tag = src.tag, m_Active = src.m_Active };
 			m_Map[src] = go;
 			foreach (Component comp in src.m_Components)
-				m_Map[comp] = comp is Transform ? go.AddComponent(comp.GetType()) : Add(go, comp.GetType());
+				m_Map[comp] = comp is Transform ? go.AddComponent(comp.GetType()) : go.Attach(comp.GetType());
 			Transform t = go.transform, s = src.transform;
 			t.m_LocalPosition = s.m_LocalPosition;
 			t.m_LocalRotation = s.m_LocalRotation;
@@ -53,15 +53,6 @@ namespace UnityEngine
 			if (parent != null) t.SetParent(parent, false);
 			foreach (Transform child in s.m_Children) Build(child.gameObject, t);
 			return go;
-		}
-
-		/// <summary>Adds the component without its required ones: the copy brings those along.</summary>
-		static Component Add(GameObject go, Type type)
-		{
-			var c = (Component)Activator.CreateInstance(type, true);
-			c.m_GameObject = go;
-			go.m_Components.Add(c);
-			return c;
 		}
 
 		void CopyFields(object from, object to)
@@ -75,7 +66,7 @@ namespace UnityEngine
 
 		static bool Serializable(Type t, Type owner) =>
 			owner.Assembly == s_Stubs || t.IsPrimitive || t.IsEnum || t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-			|| typeof(Delegate).IsAssignableFrom(t) || t.IsDefined(typeof(SerializableAttribute), false)
+			|| t.IsDefined(typeof(SerializableAttribute), false)
 			|| (t.IsArray ? Serializable(t.GetElementType(), owner) : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0], owner));
 
 		object Copy(object v, int depth)

@@ -12,13 +12,11 @@ namespace UnityEngine
 		public GameObject gameObject => m_GameObject;
 		public Transform transform => m_GameObject.transform;
 		public override string name { get => m_GameObject.name; set => m_GameObject.name = value; }
-		public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
 
 		public T GetComponent<T>() => m_GameObject.GetComponent<T>();
 		public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 		public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
-		public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
 	}
 
 	public class Behaviour : Component
@@ -36,7 +34,8 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool m_Awoken, m_Started, m_Live;
+		internal bool m_Awoken, m_Started, m_Live, m_Queued;
+		internal Func<MonoBehaviour, object>[] m_Calls;
 
 		/// <summary>Runs to the first yield now; logs and returns null on an inactive object, as Unity does.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine)

@@ -105,7 +105,6 @@ namespace UnityEngine
 						m_Stack.Push(e);
 						continue;
 					default:
-						m_Wait = () => false;
 						return;
 				}
 			}

@@ -13,7 +13,6 @@ namespace UnityEngine
 		internal bool m_Active = true, m_Asset, m_Keep;
 
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 
 		public GameObject() : this("New Game Object") { }
 
@@ -49,10 +48,17 @@ namespace UnityEngine
 			if (type == typeof(RectTransform)) return m_Transform;
 			foreach (RequireComponent r in type.GetCustomAttributes<RequireComponent>(true))
 				if (GetComponent(r.m_Type) == null) AddComponent(r.m_Type);
+			Component c = Attach(type);
+			if (c is MonoBehaviour mb) HostRuntime.UpdateState(mb);
+			return c;
+		}
+
+		internal Component Attach(Type type)
+		{
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.m_GameObject = this;
 			m_Components.Add(c);
-			if (c is MonoBehaviour mb && !m_Asset) HostRuntime.UpdateState(mb);
+			if (c is MonoBehaviour mb && !m_Asset) HostRuntime.s_Behaviours.Add(mb);
 			return c;
 		}
 

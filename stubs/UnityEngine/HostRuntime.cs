@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using UnityEngine.EventSystems;
 
@@ -12,7 +13,7 @@ namespace UnityEngine
 	public static class HostRuntime
 	{
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();
-		internal static readonly List<MonoBehaviour> s_Pending = new List<MonoBehaviour>();
+		internal static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>(), s_Pending = new List<MonoBehaviour>();
 		internal static readonly List<Object> s_Destroy = new List<Object>();
 		internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
 		internal static int s_Defer, s_Asset;
@@ -20,6 +21,8 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, Object> s_Prefabs = new Dictionary<string, Object>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_Methods = new Dictionary<(Type, string, int), MethodInfo>();
+		enum Msg { Start, FixedUpdate, Update, LateUpdate, OnGUI, Awake, OnEnable, OnDisable, OnDestroy }
+		static readonly Dictionary<Type, Func<MonoBehaviour, object>[]> s_Calls = new Dictionary<Type, Func<MonoBehaviour, object>[]>();
 		internal static readonly HashSet<string> s_GuiClicks = new HashSet<string>();
 		static string s_DataDir, s_AssetsDir;
 		static bool s_Logging;
@@ -70,7 +73,7 @@ namespace UnityEngine
 				{
 					MonoBehaviour[] list = s_Pending.ToArray();
 					s_Pending.Clear();
-					foreach (MonoBehaviour mb in list) UpdateState(mb);
+					foreach (MonoBehaviour mb in list) { mb.m_Queued = false; UpdateState(mb); }
 				}
 			}
 		}
@@ -82,15 +85,15 @@ namespace UnityEngine
 			if (!mb.m_Awoken)
 			{
 				if (!mb.gameObject.activeInHierarchy) return;
-				if (s_Defer > 0) { if (!s_Pending.Contains(mb)) s_Pending.Add(mb); return; }
+				if (s_Defer > 0) { if (!mb.m_Queued) s_Pending.Add(mb); mb.m_Queued = true; return; }
 				mb.m_Awoken = true;
-				Call(mb, "Awake");
+				Call(mb, Msg.Awake);
 				if (mb.m_Destroyed) return;
 			}
 			bool live = mb.enabled && mb.gameObject.activeInHierarchy;
 			if (live == mb.m_Live) return;
 			mb.m_Live = live;
-			Call(mb, live ? "OnEnable" : "OnDisable");
+			Call(mb, live ? Msg.OnEnable : Msg.OnDisable);
 		}
 
 		/// <summary>After an activation change: messages to the hierarchy; deactivated objects lose their coroutines.</summary>
@@ -107,26 +110,56 @@ namespace UnityEngine
 		/// <summary>Calls a message method by name (private ones too); exceptions are logged like Unity does.</summary>
 		internal static object Call(object target, string method, params object[] args)
 		{
-			Type type = target.GetType();
-			if (!s_Methods.TryGetValue((type, method, args.Length), out MethodInfo m))
-			{
-				for (Type t = type; m == null && t != null; t = t.BaseType)
-					m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
-				s_Methods[(type, method, args.Length)] = m;
-			}
+			MethodInfo m = Method(target.GetType(), method, args.Length);
 			if (m == null) return null;
 			try { return m.Invoke(target, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
 		}
 
-		static IEnumerable<MonoBehaviour> Behaviours() =>
-			s_Objects.ToArray().SelectMany(g => g.m_Components.OfType<MonoBehaviour>().ToArray());
-
-		static void Send(string message, params object[] args)
+		static MethodInfo Method(Type type, string method, int argc)
 		{
-			foreach (MonoBehaviour mb in Behaviours())
-				if (mb.m_Live && mb.m_Started && !mb.m_Destroyed) Call(mb, message, args);
+			if (!s_Methods.TryGetValue((type, method, argc), out MethodInfo m))
+			{
+				for (Type t = type; m == null && t != null; t = t.BaseType)
+					m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == argc);
+				s_Methods[(type, method, argc)] = m;
+			}
+			return m;
+		}
+
+		/// <summary>A lifecycle message through compiled calls cached per type, as they go to every behaviour each frame.</summary>
+		static object Call(MonoBehaviour mb, Msg message)
+		{
+			if (mb.m_Calls == null && !s_Calls.TryGetValue(mb.GetType(), out mb.m_Calls))
+				s_Calls[mb.GetType()] = mb.m_Calls = Enum.GetNames(typeof(Msg)).Select(name => Compile(mb.GetType(), name)).ToArray();
+			Func<MonoBehaviour, object> call = mb.m_Calls[(int)message];
+			if (call == null) return null;
+			try { return call(mb); }
+			catch (Exception e) { Debug.LogException(e); return null; }
+		}
+
+		static Func<MonoBehaviour, object> Compile(Type type, string name)
+		{
+			MethodInfo m = Method(type, name, 0);
+			if (m == null) return null;
+			ParameterExpression p = Expression.Parameter(typeof(MonoBehaviour));
+			Expression call = Expression.Call(Expression.Convert(p, type), m);
+			call = m.ReturnType == typeof(void) ? Expression.Block(call, Expression.Constant(null)) : Expression.Convert(call, typeof(object));
+			return Expression.Lambda<Func<MonoBehaviour, object>>(call, p).Compile();
+		}
+
+		static MonoBehaviour[] Behaviours()
+		{
+			s_Behaviours.RemoveAll(b => b.m_Destroyed);
+			return s_Behaviours.ToArray();
+		}
+
+		/// <summary>To the started behaviours of the frame (those created later have not started).</summary>
+		static void Send(MonoBehaviour[] all, Msg message)
+		{
+			foreach (MonoBehaviour mb in all)
+				if (mb.m_Live && mb.m_Started && !mb.m_Destroyed) Call(mb, message);
 		}
 
 		static void RunCoroutines(bool endOfFrame)
@@ -149,14 +182,15 @@ namespace UnityEngine
 					if (mb.m_Live && !mb.m_Started && !mb.m_Destroyed)
 					{
 						mb.m_Started = started = true;
-						if (Call(mb, "Start") is IEnumerator e) mb.StartCoroutine(e);
+						if (Call(mb, Msg.Start) is IEnumerator e) mb.StartCoroutine(e);
 					}
 			} while (started);
-			for (Time.s_Fixed += Time.deltaTime; Time.s_Fixed >= Time.fixedDeltaTime; Time.s_Fixed -= Time.fixedDeltaTime) Send("FixedUpdate");
-			Send("Update");
+			MonoBehaviour[] all = Behaviours();
+			for (Time.s_Fixed += Time.deltaTime; Time.s_Fixed >= Time.fixedDeltaTime; Time.s_Fixed -= Time.fixedDeltaTime) Send(all, Msg.FixedUpdate);
+			Send(all, Msg.Update);
 			RunCoroutines(false);
-			Send("LateUpdate");
-			Send("OnGUI");
+			Send(all, Msg.LateUpdate);
+			Send(all, Msg.OnGUI);
 			s_GuiClicks.Clear();
 			RunCoroutines(true);
 			while (s_Destroy.Count > 0)
@@ -165,6 +199,7 @@ namespace UnityEngine
 				s_Destroy.Clear();
 				foreach (Object o in list) DestroyNow(o);
 			}
+			s_Objects.RemoveAll(g => g.m_Destroyed);
 			Input.EndFrame();
 		}
 
@@ -180,6 +215,7 @@ namespace UnityEngine
 			s_LoadScene = null;
 			foreach (GameObject g in s_Objects.ToArray())
 				if (g.transform.parent == null && !g.m_Keep) DestroyNow(g);
+			s_Objects.RemoveAll(g => g.m_Destroyed);
 			s_Scene = name;
 			Deferred(s_Scenes[name]);
 		}
@@ -198,7 +234,7 @@ namespace UnityEngine
 			List<GameObject> all = go.Hierarchy().ToList();
 			foreach (GameObject g in all)
 				foreach (MonoBehaviour mb in g.GetComponents<MonoBehaviour>())
-					if (mb.m_Live) { mb.m_Live = false; Call(mb, "OnDisable"); }
+					if (mb.m_Live) { mb.m_Live = false; Call(mb, Msg.OnDisable); }
 			foreach (GameObject g in all)
 				foreach (MonoBehaviour mb in g.GetComponents<MonoBehaviour>()) Unload(mb);
 			go.transform.m_Parent?.m_Children.Remove(go.transform);
@@ -208,14 +244,13 @@ namespace UnityEngine
 				g.m_Destroyed = true;
 				g.m_Components.ForEach(x => x.m_Destroyed = true);
 			}
-			s_Objects.RemoveAll(g => g.m_Destroyed);
 		}
 
 		static void Unload(MonoBehaviour mb)
 		{
-			if (mb.m_Live) { mb.m_Live = false; Call(mb, "OnDisable"); }
+			if (mb.m_Live) { mb.m_Live = false; Call(mb, Msg.OnDisable); }
 			mb.StopAllCoroutines();
-			if (mb.m_Awoken) { mb.m_Awoken = false; Call(mb, "OnDestroy"); }
+			if (mb.m_Awoken) { mb.m_Awoken = false; Call(mb, Msg.OnDestroy); }
 		}
 
 		/// <summary>A click routed as Unity would: Button, IPointerClickHandler, NGUI OnClick, OnMouseDown.</summary>
@@ -231,7 +266,7 @@ namespace UnityEngine
 		}
 
 		static bool GroupsAllow(Transform t) =>
-			t == null || (t.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled && !g.interactable ? false : GroupsAllow(t.parent));
+			t == null || !(t.GetComponent<CanvasGroup>() is CanvasGroup g && g.enabled && !g.interactable) && GroupsAllow(t.parent);
 
 		/// <summary>GUILayout.Button(text) returns true once during the next OnGUI.</summary>
 		public static void ClickGui(string text) => s_GuiClicks.Add(text);
@@ -256,6 +291,7 @@ namespace UnityEngine
 			foreach (GameObject g in s_Objects.ToArray())
 				if (g.transform.parent == null) DestroyNow(g);
 			s_Objects.Clear();
+			s_Behaviours.Clear();
 			s_Pending.Clear();
 			s_Destroy.Clear();
 			s_Coroutines.Clear();
@@ -267,6 +303,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Application.s_Reachable = true;
+			Application.s_LogCallback = null;
 			PlayerPrefs.s_Path = null;
 		}
 
@@ -277,8 +314,11 @@ namespace UnityEngine
 			string text = message?.ToString() ?? "Null";
 			string line = (type == LogType.Log ? "" : type == LogType.Warning ? "[W] " : "[E] ") + text;
 			Console.Out.WriteLine(line);
-			Log.Add(line);
-			if (Log.Count > 1000) Log.RemoveRange(0, Log.Count - 1000);
+			lock (Log)
+			{
+				Log.Add(line);
+				if (Log.Count > 1000) Log.RemoveRange(0, Log.Count - 1000);
+			}
 			if (s_Logging || Application.s_LogCallback == null) return;
 			s_Logging = true;
 			try { Application.s_LogCallback(text, stack, type); }

@@ -4,17 +4,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None, Escape, Space, Return, D }
+	public enum KeyCode { None, Escape, D }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+	public enum DeviceOrientation { Unknown, Portrait, FaceUp, FaceDown }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input
@@ -23,7 +20,6 @@ namespace UnityEngine
 		static bool s_Mouse, s_MouseDown, s_MouseUp;
 
 		public static Touch[] touches { get; private set; } = new Touch[0];
-		public static int touchCount => touches.Length;
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.Portrait;
 		public static Vector3 mousePosition { get; private set; }
@@ -47,7 +43,6 @@ namespace UnityEngine
 			if (buttonDown) s_MouseDown = true; else s_MouseUp = true;
 		}
 
-		public static bool GetKey(KeyCode key) => s_Held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
 		public static bool GetMouseButton(int button) => button == 0 && s_Mouse;
@@ -60,7 +55,7 @@ namespace UnityEngine
 			s_Up.Clear();
 			s_MouseDown = s_MouseUp = false;
 			touches = touches.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
-				.Select(t => { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; return t; }).ToArray();
+				.Select(t => { t.phase = TouchPhase.Stationary; return t; }).ToArray();
 		}
 
 		internal static void Reset()

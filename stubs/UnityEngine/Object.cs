@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Object: names, Unity's null semantics for destroyed objects, Instantiate, Destroy, Find.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -25,7 +24,7 @@ namespace UnityEngine
 		/// <summary>Destroyed at the end of the frame; a GameObject takes its children and components along.</summary>
 		public static void Destroy(Object obj)
 		{
-			if (obj && !HostRuntime.s_Destroy.Contains(obj)) HostRuntime.s_Destroy.Add(obj);
+			if (obj) HostRuntime.s_Destroy.Add(obj);
 		}
 
 		public static void DestroyImmediate(Object obj) => HostRuntime.DestroyNow(obj);
@@ -46,5 +45,6 @@ namespace UnityEngine
 
 	public class ScriptableObject : Object
 	{
+		public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
 	}
 }

@@ -9,8 +9,9 @@ namespace UnityEngine
 		float? m_Aspect;
 
 		/// <summary>The first enabled camera tagged "MainCamera".</summary>
-		public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.tag == "MainCamera");
+		public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.gameObject.tag == "MainCamera");
 
+		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5;
 		public float aspect { get => m_Aspect ?? (float)pixelWidth / pixelHeight; set => m_Aspect = value; }
 		public int pixelWidth => Screen.width;
@@ -88,7 +89,19 @@ namespace UnityEngine
 	{
 	}
 
-	public class CircleCollider2D : Behaviour
+	public class BoxCollider : Collider
+	{
+	}
+
+	public class Collider2D : Behaviour
+	{
+	}
+
+	public class BoxCollider2D : Collider2D
+	{
+	}
+
+	public class CircleCollider2D : Collider2D
 	{
 		public float radius { get; set; } = 0.5f;
 	}

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
 		public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
 		public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-		public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
 
 		public Quaternion rotation
 		{
@@ -22,7 +21,6 @@ namespace UnityEngine
 			set => m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
 		}
 
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
 		public Vector3 position
@@ -41,7 +39,6 @@ namespace UnityEngine
 
 		public Transform parent { get => m_Parent; set => SetParent(value); }
 		public Transform root => m_Parent == null ? this : m_Parent.root;
-		public int childCount => m_Children.Count;
 		public Transform GetChild(int index) => m_Children[index];
 
 		public void SetParent(Transform p) => SetParent(p, true);
@@ -78,7 +75,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
 		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 

@@ -12,17 +12,17 @@ namespace UnityEngine
 	{
 		static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
+		readonly Task m_Task;
 		volatile bool m_Done;
 		byte[] m_Bytes = new byte[0];
 		string m_Error;
 
 		public WWW(string url)
 		{
-			this.url = url;
-			Task.Run(Fetch);
+			m_Task = Task.Run(() => Fetch(url));
 		}
 
-		void Fetch()
+		void Fetch(string url)
 		{
 			try
 			{
@@ -39,9 +39,17 @@ namespace UnityEngine
 			m_Done = true;
 		}
 
-		public string url { get; }
 		public bool isDone => m_Done;
-		public override bool keepWaiting => !m_Done;
+		/// <summary>A coroutine that yields on the request waits for its answer within the frame, so runs repeat
+		/// whatever the network's speed.</summary>
+		public override bool keepWaiting
+		{
+			get
+			{
+				m_Task.Wait();
+				return false;
+			}
+		}
 
 		/// <summary>Null on success; the failure or the HTTP status otherwise.</summary>
 		public string error => m_Done ? m_Error : null;

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's ScrollRect, layout groups and ILayoutElement (UnityEngine.UI): they keep their values and lay out nothing.
+// Stand-in for Unity UI's ScrollRect, layout groups and ILayoutElement (UnityEngine.UI): the scroll view moves its content, the groups keep their values and lay out nothing.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -19,8 +19,22 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour
 	{
 		[SerializeField] float m_VerticalNormalizedPosition;
-		/// <summary>0 is the bottom of the content, 1 its top.</summary>
-		public float verticalNormalizedPosition { get => m_VerticalNormalizedPosition; set => m_VerticalNormalizedPosition = value; }
+		/// <summary>The scrolled content, its bottom at this view's bottom when scrolled to 0.</summary>
+		public RectTransform content;
+
+		/// <summary>0 is the bottom of the content, 1 its top: the content moves down as it rises.</summary>
+		public float verticalNormalizedPosition
+		{
+			get => m_VerticalNormalizedPosition;
+			set
+			{
+				m_VerticalNormalizedPosition = value;
+				if (content == null)
+					return;
+				float range = Mathf.Max(0f, content.rect.height - ((RectTransform)transform).rect.height);
+				content.localPosition = new Vector3(content.localPosition.x, -value * range, content.localPosition.z);
+			}
+		}
 	}
 
 	public abstract class LayoutGroup : UIBehaviour { }
