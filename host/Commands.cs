@@ -115,7 +115,7 @@ namespace Host
 					for (int x = 0; x < grid.Width; x++)
 					{
 						string cell = grid.IsTileEmpty(x, y) ? "." : grid.GetTilesId(x, y).ToString();
-						if (grid.IsTileHasEnemy(x, y))
+						if (grid.IsTileHasEnemy(x, grid.Height - y - 1))
 							cell += "*";
 						sb.Append(cell.PadLeft(4));
 					}

@@ -45,9 +45,11 @@ namespace Host
 			left.transform.localPosition = new Vector3(-Screen.width, 0, 0);
 			var right = Obj("RightCloud", canvasGo);
 			right.transform.localPosition = new Vector3(Screen.width, 0, 0);
+			var tutorial = Obj("TutorialRoot", canvasGo);
+			var finger = Obj("TutorialFinger", canvasGo);
 			var manager = Add<GameManager>(board, ("movesCounter", moves), ("labelCenter", Popups.CenterMessage(canvasGo)),
-				("labelTime", time), ("bottomMenuBlock", bottom), ("gameFieldRoot", field), ("tutorialRoot", Obj("TutorialRoot", canvasGo)),
-				("tutorialFingerRoot", Obj("TutorialFinger", canvasGo)), ("faderImage", Img("Fader", canvasGo)),
+				("labelTime", time), ("bottomMenuBlock", bottom), ("gameFieldRoot", field), ("tutorialRoot", tutorial),
+				("tutorialFingerRoot", finger), ("faderImage", Img("Fader", canvasGo)),
 				("LeftCloudBlock", left), ("RightCloudBlock", right), ("levelNo", levelNo), ("bestInfo", best),
 				("gridEventFactory", factory), ("background", background), ("backGradient", gradient));
 
@@ -60,7 +62,7 @@ namespace Host
 				Add<BoosterController>(booster, ("m_priceTextField", Label("Price", booster)), ("m_boosterType", type));
 			}
 
-			Add<TutorialManager>(Obj("TutorialManager", canvasGo));
+			Add<TutorialManager>(Obj("TutorialManager", canvasGo), ("tutorialRoot", tutorial), ("tutorialFingerRoot", finger));
 			Add<DialogController>(Obj("Poseidon", canvasGo), ("isAi", true), ("charType", CharactersType.Poseidon));
 			Prefabs.ViewManager(canvasGo);
 		}

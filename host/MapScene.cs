@@ -71,6 +71,7 @@ namespace Host
 			rankings = Add<UsersRankings>(users, ("userItemPrefab", Prefabs.UserItem), ("buttons", new[] { friends, world }),
 				("waitingObject", Obj("waiting", users, false)));
 			var fb = Add<FacebookLeaderboard>(board, ("facebookListBtn", login), ("userRankings", rankings));
+			Add<ClickHandler>(Obj("FriendsLeaderboardButton", canvas, false)).onClick = fb.checkAndShowLeaderboard;
 			Add<ClickHandler>(login).onClick = fb.btnClickLogin;
 			Add<ClickHandler>(friends).onClick = rankings.btnShowFriends;
 			Add<ClickHandler>(world).onClick = rankings.btnShowWorld;

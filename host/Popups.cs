@@ -29,7 +29,7 @@ namespace Host
 		{
 			var go = Popup<BriefingScreenView>("BriefingPopup", out var view);
 			var buttons = Obj("Buttons", go);
-			var tutorialRoot = Obj("TutorialRoot", go);
+			var tutorialRoot = Img("TutorialRoot", go).gameObject;
 			var scoreRoot = Obj("ScoreRoot", go);
 			var preview = Obj("PreviewFull", go);
 			Set(view, "m_Preview", Add<GridPreviewImage>(Obj("Preview", preview)));
@@ -41,7 +41,7 @@ namespace Host
 			Btn("CloseButton", go, view.Close);
 			Set(view, "m_ButtonsContainer", (RectTransform)buttons.transform);
 			Set(view, "m_TutorialPreview", Obj("TutorialPreview", tutorialRoot));
-			Set(view, "m_TutorialObject", Obj("TutorialObject", tutorialRoot));
+			Set(view, "m_TutorialObject", Img("TutorialObject", tutorialRoot).gameObject);
 			Set(view, "m_TutorialRoot", tutorialRoot);
 			Set(view, "m_TutorialText", Label("TutorialText", tutorialRoot));
 			Set(view, "m_ScoreRoot", scoreRoot);

@@ -64,6 +64,7 @@ namespace Host
 			Add<DOTweenAnimation>(anim, ("id", "start_move"), ("duration", 0.5f));
 			var mask = Obj("mask", chip, false);
 			Add<MeshFilter>(mask).mesh = new Mesh();
+			Add<MeshRenderer>(mask);
 			Add<CircleCollider2D>(chip).radius = 0.5f;
 			Add<ChipController>(chip, ("mainSprite", main), ("mainOnBaseSprite", onBase), ("animationControllers", new[] { anim }),
 				("additionalSprites", new[] { extra.GetComponent<tk2dSprite>() }), ("auraSprites", new[] { aura.GetComponent<tk2dSprite>() }),
