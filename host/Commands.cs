@@ -15,10 +15,13 @@ namespace Host
 	public class Commands
 	{
 		readonly TextWriter m_Out;
+		readonly bool m_RealTime;
 
-		public Commands(TextWriter output)
+		/// <summary>realTime paces the frames as a device would (the console); tests run them at full speed.</summary>
+		public Commands(TextWriter output, bool realTime = false)
 		{
 			m_Out = output;
+			m_RealTime = realTime;
 		}
 
 		/// <summary>Runs one command line; false when the host should stop.</summary>
@@ -56,7 +59,7 @@ namespace Host
 					Input.SetKey(KeyCode.Escape, false);
 					break;
 				case "wait":
-					HostRuntime.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+					RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
 					return true;
 				case "pause":
 				case "resume":
@@ -77,8 +80,26 @@ namespace Host
 					m_Out.WriteLine("unknown command: " + words[0]);
 					return true;
 			}
-			HostRuntime.RunFor(HostGame.StepSeconds);
+			RunFor(HostGame.StepSeconds);
 			return true;
+		}
+
+		/// <summary>Frames of 1/60 s for that many seconds; in real time, each frame waits for its moment.</summary>
+		void RunFor(float seconds)
+		{
+			if (!m_RealTime)
+			{
+				HostRuntime.RunFor(seconds);
+				return;
+			}
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			for (int frame = 1; frame <= Math.Round(seconds * 60) && !HostRuntime.HasQuit; frame++)
+			{
+				HostRuntime.RunFrame();
+				int ahead = (int)(frame * 1000 / 60.0 - clock.ElapsedMilliseconds);
+				if (ahead > 0)
+					System.Threading.Thread.Sleep(ahead);
+			}
 		}
 
 		/// <summary>The object of that name on screen; the newest one wins (the top popup).</summary>

@@ -24,7 +24,7 @@ namespace Host
 		public static void Start()
 		{
 			SceneManager.LoadScene(Constants.SceneNames.Start.ToString());
-			HostRuntime.RunFor(StepSeconds);
+			HostRuntime.RunFrame();
 		}
 	}
 }

@@ -11,11 +11,12 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
-			var commands = new Commands(Console.Out);
+			var commands = new Commands(Console.Out, realTime: true);
 			HostGame.Boot();
 			HostGame.Start();
+			commands.Run("wait " + HostGame.StepSeconds);
 			string line;
-			while ((line = input.ReadLine()) != null)
+			while (!HostRuntime.HasQuit && (line = input.ReadLine()) != null)
 			{
 				if (!commands.Run(line))
 					break;

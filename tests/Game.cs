@@ -26,7 +26,7 @@ namespace Tests
 		public Game Start()
 		{
 			HostGame.Start();
-			return this;
+			return Run("wait 1");
 		}
 
 		public Game Run(params string[] lines)
