@@ -49,14 +49,14 @@ namespace Host
 					Swipe.Do(arg == "row", int.Parse(words[2]), int.Parse(words[3]));
 					break;
 				case "key":
-					if (arg != "escape")
+					if (!Enum.TryParse(arg, true, out KeyCode key))
 					{
-						m_Out.WriteLine("usage: key escape");
+						m_Out.WriteLine("usage: key escape|d");
 						return true;
 					}
-					Input.SetKey(KeyCode.Escape, true);
+					Input.SetKey(key, true);
 					HostRuntime.RunFrame();
-					Input.SetKey(KeyCode.Escape, false);
+					Input.SetKey(key, false);
 					break;
 				case "wait":
 					RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
