@@ -48,6 +48,11 @@ namespace Host
 					}
 					Swipe.Do(arg == "row", int.Parse(words[2]), int.Parse(words[3]));
 					break;
+				case "scroll":
+					var scroll = MapManager.Instance != null ? MapManager.Instance.scrollRect : null;
+					if (scroll != null)
+						scroll.verticalNormalizedPosition = float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture);
+					break;
 				case "key":
 					if (!Enum.TryParse(arg, true, out KeyCode key))
 					{
@@ -70,6 +75,13 @@ namespace Host
 					break;
 				case "ads":
 					IronSource.AdsAvailable = arg != "off";
+					IronSource.VideosSkipped = arg == "skip";
+					break;
+				case "gui":
+					HostRuntime.ClickGui(string.Join(" ", words.Skip(1)));
+					break;
+				case "type":
+					HostRuntime.TypeGui(string.Join(" ", words.Skip(1)));
 					break;
 				case "show":
 					m_Out.Write(Show());
@@ -141,6 +153,14 @@ namespace Host
 						sb.Append(cell.PadLeft(4));
 					}
 					sb.AppendLine();
+				}
+				var timer = GameManager.Instance != null ? GameManager.Instance.gTimer : null;
+				if (timer != null)
+				{
+					var events = (IList)typeof(GameGridTimer).GetField("eventsList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timer);
+					foreach (GridEvent e in events)
+						if (!e.Destroyed)
+							sb.AppendLine("  obstacle " + e.GetType().Name.Replace("Event", "") + " at map x " + e.GetCoords().X + ", y " + e.GetCoords().Y + (e.IsHidden() ? " (hidden)" : ""));
 				}
 				if (GameManager.Instance != null)
 					sb.AppendLine("moves left: " + GameManager.Instance.MovesLeft + (grid.IsCompleted() ? " (picture complete)" : ""));

@@ -11,7 +11,13 @@ namespace Host
 
 		public static void Build()
 		{
-			StartScene.Camera("Main Camera");
+			var camera = StartScene.Camera("Main Camera").gameObject;
+			Obj("black_overlay", camera, false);
+			Add<Blur>(camera);
+			var blur = Add<Animation>(camera);
+			foreach (var clip in new[] { "blur_fade_in", "blur_fade_out", "sblur_fade_in", "sblur_fade_out" })
+				blur.AddClip(clip, 0.3f);
+			Add<CameraEffects>(camera);
 			var canvasGo = StartScene.Canvas("GameCanvas");
 			var background = Img("Background", canvasGo);
 			var gradient = Obj("BackGradient", canvasGo);
@@ -37,6 +43,10 @@ namespace Host
 				animation.AddClip(clip, 0.5f);
 			var factory = Add<GridEventFactory>(Obj("GridEventFactory", field, false), ("effectsWithEventPrefabs", Prefabs.Effects),
 				("effectorsPrefabs", Prefabs.Effectors), ("enemiesPrefabs", Prefabs.Enemies));
+			var preview = Obj("GridPreview", field, false);
+			Add<MeshFilter>(preview);
+			Add<MeshRenderer>(preview);
+			Add<GridPreview>(preview);
 			var board = Obj("GameGrid", field, false);
 			Add<GameGrid>(board);
 

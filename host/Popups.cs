@@ -67,7 +67,7 @@ namespace Host
 				Img("Star" + i, stars);
 			Set(view, "m_CarrotsPanel", Obj("CarrotsPanel", go));
 			Set(view, "m_ScoreLabel", Label("Score", go));
-			Set(view, "m_LevelLabel", Label("Level", go));
+			Set(view, "m_LevelLabel", Label("Level", go, "Level {0}"));
 			Set(view, "m_MovesSinceStartLabel", Label("Moves", go));
 			Set(view, "m_BonusCarrotLabel", Label("BonusCarrot", go));
 			Set(view, "m_ButtonNext", Btn("NextButton", go, view.DoNextLevel));
@@ -87,9 +87,9 @@ namespace Host
 			var restart = Btn("RestartButton", go, view.DoRestart);
 			restart.gameObject.tag = "FailPopup_RestartButton";
 			Set(view, "m_RestartObj", restart.gameObject);
-			Set(view, "m_LevelLabel", Label("Level", go));
-			Set(view, "m_MessageText", Label("Message", go));
-			Set(view, "m_WatchAdsObj", Btn("WatchAdButton", go, view.DoBuySomeMoves).gameObject);
+			Set(view, "m_LevelLabel", Label("Level", go, "Level {0}"));
+			Set(view, "m_MessageText", Label("Message", go, "Out of moves! Five more moves for a video?"));
+			Set(view, "m_WatchAdsObj", PPBtn("WatchAdButton", go, view.DoBuySomeMoves).gameObject);
 			Btn("MainMenuButton", go, view.DoMainMenu);
 			return go;
 		}

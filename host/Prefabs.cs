@@ -10,7 +10,7 @@ namespace Host
 	public static class Prefabs
 	{
 		public const int LevelsPerBlock = 6;
-		public const int BlockHeight = 1800;
+		public const int BlockHeight = 3000;
 
 		public static GameObject Chip, LoadingBar, PopupLoadingBar, RankingItem, UserItem;
 		public static List<GameObject> MapBlocks, Avatars;
@@ -116,7 +116,10 @@ namespace Host
 		static GameObject MakeMapBlock(int index)
 		{
 			var block = Obj("MapBlock" + index, (Transform)null);
-			((RectTransform)block.transform).sizeDelta = new Vector2(0, BlockHeight);
+			var rect = (RectTransform)block.transform;
+			rect.sizeDelta = new Vector2(0, BlockHeight);
+			rect.pivot = new Vector2(0.5f, 0f);
+			var inactive = new Color(0.5f, 0.5f, 0.5f, 1f);
 			var buttons = new List<LevelButtonUI>();
 			for (int i = 0; i < LevelsPerBlock; i++)
 			{
@@ -132,10 +135,14 @@ namespace Host
 					starsActive[s] = Img("Star" + s, starsBack[s].gameObject);
 					starsActive[s].gameObject.SetActive(false);
 				}
-				var ui = Add<LevelButtonUI>(button.gameObject, ("lblLevelNum", Label("Number", button.gameObject)),
-					("bgRing", Img("Ring", button.gameObject)), ("starsBack", starsBack), ("starsActive", starsActive),
+				// Locked is the look the prefab is saved with: the script only colours unlocked and passed buttons.
+				var number = Label("Number", button.gameObject);
+				var ring = Img("Ring", button.gameObject);
+				number.color = ring.color = inactive;
+				var ui = Add<LevelButtonUI>(button.gameObject, ("lblLevelNum", number),
+					("bgRing", ring), ("starsBack", starsBack), ("starsActive", starsActive),
 					("activeColor", new Color(1f, 0.8f, 0.2f, 1f)), ("passedColor", new Color(0.3f, 0.8f, 0.3f, 1f)),
-					("passedNumberColor", Color.white), ("inactiveColor", new Color(0.5f, 0.5f, 0.5f, 1f)));
+					("passedNumberColor", Color.white), ("inactiveColor", inactive));
 				button.onClick.AddListener(ui.OnLevelButtonClick);
 				buttons.Add(ui);
 			}
@@ -150,6 +157,7 @@ namespace Host
 		{
 			var go = Obj(name, (Transform)null);
 			Add<T>(go);
+			Add<HeroBodyController>(Obj("Body", go));
 			return go;
 		}
 
@@ -219,13 +227,16 @@ namespace Host
 			Add<UILabel>(Obj("log_msg", Obj("logPanel", logger, false), false));
 			var page = Obj("LoggerButton", root, false);
 			Add<DebugPageButton>(page, ("openPage", "Logger"));
-			Add<DebugSceneLoad>(Obj("GoToStartButton", root, false));
+			var toStart = Obj("GoToStartButton", root, false);
+			Add<ClickHandler>(toStart).onClick = Add<DebugSceneLoad>(toStart).GoToStart;
 			Add<BtnTestShare>(Obj("TestShareButton", root, false));
 			Add<BtnResetProgress>(Obj("ResetProgressButton", root, false));
 			Add<BtnAllProgress>(Obj("AllProgressButton", root, false));
-			Add<TestScript>(Obj("TestScript", root, false));
+			var test = Obj("TestScript", root, false);
+			Add<ClickHandler>(test).onClick = Add<TestScript>(test).DoPrintSomething;
 			Add<GamesGenerator>(Obj("GamesGenerator", root, false));
-			Add<DebugTools>(go, ("dontDestroy", true), ("routeSystemLogs", true), ("pages", new[] { logger }));
+			var tools = Add<DebugTools>(go, ("dontDestroy", true), ("routeSystemLogs", true), ("pages", new[] { logger }));
+			Add<ClickHandler>(Obj("DebugCloseButton", root, false)).onClick = tools.btnClose;
 		}
 	}
 }

@@ -27,6 +27,8 @@ namespace Host
 				("levelsIdFormat", "{0:D3}"), ("levelsSuffixName", ".json"), ("versionFilename", "version.txt"),
 				("zipName", "levels.zip"));
 			Add<com.adjust.sdk.Adjust>(Obj("Adjust", (Transform)null, false));
+			Add<rg.GameAnalytics>(services);
+			Add<PlayAndCallback>(services);
 			Prefabs.BriefingTutorial(Obj("BriefingTutorialManager", (Transform)null, false));
 			Prefabs.DebugTools();
 

@@ -13,7 +13,7 @@ public class DebugSceneLoad : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Loads by scene name, so "start" must be included in the build.
+	/// Loads the Start scene by its name in Constants.SceneNames.
 	/// </summary>
 	public void GoToStart(){
 		UnityEngine.SceneManagement.SceneManager.LoadScene(Constants.SceneNames.Start.ToString());

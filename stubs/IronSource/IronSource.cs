@@ -40,6 +40,9 @@ public static class IronSource
 	/// <summary>Set false by the host to make every ad unavailable.</summary>
 	public static bool AdsAvailable = true;
 
+	/// <summary>Set by the host: the player closes each rewarded video before its end (no reward).</summary>
+	public static bool VideosSkipped;
+
 	static IronSourceIAgent s_Agent;
 
 	public static IronSourceIAgent Agent => s_Agent ??= new IronSourceIAgent();
@@ -81,7 +84,13 @@ public class IronSourceIAgent
 			Run(() => IronSourceEvents.onRewardedVideoAdShowFailedEvent?.Invoke(new IronSourceError("No ads to show")));
 			return;
 		}
-		Debug.Log("IronSource: rewarded video " + placementName);
+		Debug.Log("IronSource: rewarded video " + placementName + (IronSource.VideosSkipped ? " (closed early)" : ""));
+		if (IronSource.VideosSkipped)
+		{
+			Run(() => IronSourceEvents.onRewardedVideoAdOpenedEvent?.Invoke(), () => IronSourceEvents.onRewardedVideoAdStartedEvent?.Invoke(),
+				() => IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke());
+			return;
+		}
 		Run(() => IronSourceEvents.onRewardedVideoAdOpenedEvent?.Invoke(),
 			() => IronSourceEvents.onRewardedVideoAdStartedEvent?.Invoke(),
 			() => IronSourceEvents.onRewardedVideoAdEndedEvent?.Invoke(),

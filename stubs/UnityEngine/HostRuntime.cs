@@ -24,6 +24,7 @@ namespace UnityEngine
 		enum Msg { Start, FixedUpdate, Update, LateUpdate, OnGUI, Awake, OnEnable, OnDisable, OnDestroy }
 		static readonly Dictionary<Type, Func<MonoBehaviour, object>[]> s_Calls = new Dictionary<Type, Func<MonoBehaviour, object>[]>();
 		internal static readonly HashSet<string> s_GuiClicks = new HashSet<string>();
+		internal static string s_GuiText;
 		static string s_DataDir, s_AssetsDir;
 		static bool s_Logging;
 
@@ -174,12 +175,12 @@ namespace UnityEngine
 		{
 			if (s_LoadScene != null) LoadNow();
 			Time.Advance();
-			bool started;
+			bool started; // an object destroyed before its Start (e.g. in Awake) never starts, as in Unity
 			do
 			{
 				started = false;
 				foreach (MonoBehaviour mb in Behaviours())
-					if (mb.m_Live && !mb.m_Started && !mb.m_Destroyed)
+					if (mb.m_Live && !mb.m_Started && !mb.m_Destroyed && !s_Destroy.Contains(mb) && !s_Destroy.Contains(mb.m_GameObject))
 					{
 						mb.m_Started = started = true;
 						if (Call(mb, Msg.Start) is IEnumerator e) mb.StartCoroutine(e);
@@ -192,6 +193,7 @@ namespace UnityEngine
 			Send(all, Msg.LateUpdate);
 			Send(all, Msg.OnGUI);
 			s_GuiClicks.Clear();
+			s_GuiText = null;
 			RunCoroutines(true);
 			while (s_Destroy.Count > 0)
 			{
@@ -271,6 +273,9 @@ namespace UnityEngine
 		/// <summary>GUILayout.Button(text) returns true once during the next OnGUI.</summary>
 		public static void ClickGui(string text) => s_GuiClicks.Add(text);
 
+		/// <summary>GUILayout.TextField returns this text during the next OnGUI, as if typed.</summary>
+		public static void TypeGui(string text) => s_GuiText = text;
+
 		public static void SetPaused(bool paused)
 		{
 			foreach (MonoBehaviour mb in Behaviours())
@@ -285,7 +290,7 @@ namespace UnityEngine
 			HasQuit = true;
 		}
 
-		/// <summary>For tests: destroys every object and resets Time, Input and the scene state (registrations stay).</summary>
+		/// <summary>For tests: destroys every object and resets Time, Input, the scene state, the log, ads and the Facebook login (registrations stay).</summary>
 		public static void Reset()
 		{
 			foreach (GameObject g in s_Objects.ToArray())
@@ -296,6 +301,7 @@ namespace UnityEngine
 			s_Destroy.Clear();
 			s_Coroutines.Clear();
 			s_GuiClicks.Clear();
+			s_GuiText = null;
 			s_Defer = s_Asset = 0;
 			s_Scene = "";
 			s_LoadScene = null;
@@ -305,6 +311,10 @@ namespace UnityEngine
 			Application.s_Reachable = true;
 			Application.s_LogCallback = null;
 			PlayerPrefs.s_Path = null;
+			IronSource.AdsAvailable = true;
+			IronSource.VideosSkipped = false;
+			Facebook.Unity.FB.LogOut();
+			lock (Log) Log.Clear();
 		}
 
 		public static IEnumerable<GameObject> AllObjects() => s_Objects.Where(g => !g.m_Destroyed).ToArray();

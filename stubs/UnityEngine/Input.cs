@@ -74,14 +74,14 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>Draws nothing; Button answers HostRuntime.ClickGui.</summary>
+	/// <summary>Draws nothing; Button answers HostRuntime.ClickGui, TextField HostRuntime.TypeGui.</summary>
 	public static class GUILayout
 	{
 		public static GUILayoutOption MinWidth(float minWidth) => new GUILayoutOption();
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
 		public static void Label(string text, params GUILayoutOption[] options) { }
-		public static string TextField(string text, params GUILayoutOption[] options) => text;
+		public static string TextField(string text, params GUILayoutOption[] options) => HostRuntime.s_GuiText ?? text;
 		public static bool Button(string text, params GUILayoutOption[] options) => HostRuntime.s_GuiClicks.Remove(text);
 	}
 }
