@@ -158,11 +158,11 @@ public class UIViewManager : MonoBehaviour
         switch (type)
         {
             case ScreenType.Pause:
-                // The second argument is true when the player still has lives.
-                InputManager.Instance.AddButtonToDisabledList(GameObject.FindGameObjectWithTag("PausePopup_RestartButton"), !(GameData.Get().PlayerLives.LivesCount == 0));
+                // The second argument is true when the player still has lives, unlimited ones included.
+                InputManager.Instance.AddButtonToDisabledList(GameObject.FindGameObjectWithTag("PausePopup_RestartButton"), GameData.Get().PlayerLives.IsGotLives);
                 break;
             case ScreenType.Fail:
-                InputManager.Instance.AddButtonToDisabledList(GameObject.FindGameObjectWithTag("FailPopup_RestartButton"), !(GameData.Get().PlayerLives.LivesCount == 0));
+                InputManager.Instance.AddButtonToDisabledList(GameObject.FindGameObjectWithTag("FailPopup_RestartButton"), GameData.Get().PlayerLives.IsGotLives);
                 break;
         }
     }

@@ -293,8 +293,8 @@ namespace UnityEngine
 		/// <summary>For tests: destroys every object and resets Time, Input, the scene state, the log, ads and the Facebook login (registrations stay).</summary>
 		public static void Reset()
 		{
-			foreach (GameObject g in s_Objects.ToArray())
-				if (g.transform.parent == null) DestroyNow(g);
+			// OnDestroy may make a new object (a singleton's Instance); that one goes too.
+			while (s_Objects.FirstOrDefault(o => !o.m_Destroyed && o.transform.parent == null) is GameObject g) DestroyNow(g);
 			s_Objects.Clear();
 			s_Behaviours.Clear();
 			s_Pending.Clear();
