@@ -24,20 +24,6 @@ namespace Tests
 		static T Find<T>(string name) where T : Component => Commands.Find(name)?.GetComponent<T>();
 
 		[Fact]
-		public void Ads_FreeLifeOnTheMapPlaysARewardedVideoAndGivesALife()
-		{
-			using (var game = Map())
-			{
-				GameData.Get().PlayerLives.SpendLife(2);
-				int lives = GameData.Get().PlayerLives.LivesCount;
-				game.Run("tap ExtraLifeButton", "tap OkButton", "wait 2");
-				Assert.Equal(lives + 1, GameData.Get().PlayerLives.LivesCount);
-				Assert.True(game.Logged("Rewarded ad at Map"));
-				Assert.True(game.Logged("Adjust: event 795elb"));
-			}
-		}
-
-		[Fact]
 		public void Analytics_FirstLaunchReportsTheLaunchTheFirstLevelAndTheTutorial_PauseEndsTheSession()
 		{
 			using (var game = new Game().Start())

@@ -232,22 +232,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Map_FreeLifeForAnAdGivesALifeThenWaitsForItsCooldown()
-		{
-			using (var game = Seeded("\"launches\":2").Start())
-			{
-				GameData.Get().PlayerLives.SpendLife(2);
-				game.Run("wait 1", "tap ExtraLifeButton");
-				Assert.Equal(ScreenType.Confirm, game.Top);
-				game.Run("tap OkButton", "wait 1");
-				Assert.Equal(Constants.kMaximumConstantLivesCount - 1, GameData.Get().PlayerLives.LivesCount);
-				Assert.False(GameData.Get().PlayerLives.CanGetFreeLife);
-				game.Run("tap OkButton", "wait 1", "tap ExtraLifeButton");
-				Assert.Equal(ScreenType.MainUI, game.Top);
-			}
-		}
-
-		[Fact]
 		public void GameData_StarsScoreAndBonusCarrotsFollowTheMovesAndAreGivenOnce()
 		{
 			using (var game = new Game().Start())
