@@ -24,6 +24,25 @@ namespace Tests
 		static T Find<T>(string name) where T : Component => Commands.Find(name)?.GetComponent<T>();
 
 		[Fact]
+		public void Timer_CallsBackEveryPeriodWithTheTimePassed_OncePerCallback_EvenWhileTimeIsStopped()
+		{
+			using (var game = new Game().Start())
+			{
+				var passed = new System.Collections.Generic.List<float>();
+				Action<float> tick = passed.Add;
+				TimerManager.Instance.AddListener(1f, tick);
+				TimerManager.Instance.AddListener(1f, tick);
+				Time.timeScale = 0f;
+				game.Run("wait 3.5");
+				Assert.Equal(3, passed.Count);
+				Assert.All(passed, p => Assert.InRange(p, 1f, 1.02f));
+				TimerManager.Instance.RemoveListener(1f, tick);
+				game.Run("wait 2");
+				Assert.Equal(3, passed.Count);
+			}
+		}
+
+		[Fact]
 		public void Analytics_FirstLaunchReportsTheLaunchTheFirstLevelAndTheTutorial_PauseEndsTheSession()
 		{
 			using (var game = new Game().Start())
