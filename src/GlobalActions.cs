@@ -6,7 +6,7 @@ using UnityEngine;
 /// Scene-persistent helper: shared yield instructions, delayed actions and coroutines for code
 /// that is no MonoBehaviour. Created on first access when no scene holds it.
 /// </summary>
-public class GlobalActions : MonoBehaviour
+public class GlobalActions : MonoSingleton<GlobalActions>
 {
     public delegate bool ConditionIsFulfilled();
 
@@ -22,20 +22,6 @@ public class GlobalActions : MonoBehaviour
     public static readonly WaitForSeconds _wait5Seconds = new WaitForSeconds(5f);
     public static readonly WaitForSeconds _wait1min = new WaitForSeconds(60f);
 
-    private static GlobalActions instance;
-
-    public static GlobalActions Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = new GameObject(typeof(GlobalActions).Name).AddComponent<GlobalActions>();
-            }
-            return instance;
-        }
-    }
-
     /// <summary>
     /// Follows OnApplicationPause: true while the app is in the background.
     /// </summary>
@@ -43,14 +29,7 @@ public class GlobalActions : MonoBehaviour
 
     void Awake()
     {
-        // A second copy (the Start scene loaded again) destroys itself.
-        if (instance != null && instance != this)
-        {
-            Destroy(this);
-            return;
-        }
-        instance = this;
-        DontDestroyOnLoad(gameObject);
+        Register();
     }
 
     void OnApplicationPause(bool paused)

@@ -20,4 +20,19 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
             return instance;
         }
     }
+
+    /// <summary>
+    /// Makes this copy the one kept across scenes. A second copy removes itself and gets false.
+    /// </summary>
+    protected bool Register()
+    {
+        if (instance != null && instance != this)
+        {
+            Destroy(this);
+            return false;
+        }
+        instance = (T)this;
+        DontDestroyOnLoad(gameObject);
+        return true;
+    }
 }

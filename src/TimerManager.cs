@@ -7,7 +7,7 @@ using UnityEngine;
 /// keeps counting while Time.timeScale is 0) with the seconds that passed since its last call.
 /// Created on first access when no scene holds it.
 /// </summary>
-public class TimerManager : MonoBehaviour
+public class TimerManager : MonoSingleton<TimerManager>
 {
     private class Listener
     {
@@ -16,31 +16,12 @@ public class TimerManager : MonoBehaviour
         public float elapsed;
     }
 
-    private static TimerManager instance;
     private readonly List<Listener> listeners = new List<Listener>();
     private float lastTime;
 
-    public static TimerManager Instance
-    {
-        get
-        {
-            if (instance == null)
-            {
-                instance = new GameObject(typeof(TimerManager).Name).AddComponent<TimerManager>();
-            }
-            return instance;
-        }
-    }
-
     void Awake()
     {
-        if (instance != null && instance != this)
-        {
-            Destroy(this);
-            return;
-        }
-        instance = this;
-        DontDestroyOnLoad(gameObject);
+        Register();
         lastTime = Time.realtimeSinceStartup;
     }
 

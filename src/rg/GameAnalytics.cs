@@ -11,32 +11,16 @@ namespace rg
     /// front. Created on first access when no scene holds it; AdJustProxy.Init needs the scene's
     /// "Adjust" object at that moment.
     /// </summary>
-    public class GameAnalytics : MonoBehaviour
+    public class GameAnalytics : MonoSingleton<GameAnalytics>
     {
-        private static GameAnalytics instance;
         private readonly AbstractAnalyticProxy[] proxies = { new DevToDevProxy(), new AdJustProxy() };
-
-        public static GameAnalytics Instance
-        {
-            get
-            {
-                if (instance == null)
-                {
-                    instance = new GameObject(typeof(GameAnalytics).Name).AddComponent<GameAnalytics>();
-                }
-                return instance;
-            }
-        }
 
         void Awake()
         {
-            if (instance != null && instance != this)
+            if (!Register())
             {
-                Destroy(this);
                 return;
             }
-            instance = this;
-            DontDestroyOnLoad(gameObject);
             Each(p => p.Init());
             Each(p => p.StartSession());
             if (GameData.Get().launches == 1)
