@@ -40,7 +40,6 @@ namespace I2.Loc
 				string language = Match(value, true);
 				if (language == null || language == CurrentLanguage) return;
 				PlayerPrefs.SetString(LanguagePref, language);
-				SmartLocalization.LanguageManager.Instance.ChangeLanguage();
 			}
 		}
 

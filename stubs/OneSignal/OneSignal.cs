@@ -1,5 +1,4 @@
-// Stand-in for the OneSignal push SDK: logs registration, tags and posts; a posted notification reaches
-// this device's handler, as it would when the post targets the player.
+// Stand-in for the OneSignal push SDK: logs registration, tags and posted notifications.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -8,11 +7,8 @@ public static class OneSignal
 {
 	public delegate void NotificationReceived(string message, Dictionary<string, object> additionalData, bool isActive);
 
-	static NotificationReceived s_Received;
-
 	public static void Init(string appId, string googleProjectNumber, NotificationReceived inNotificationDelegate, bool autoRegister)
 	{
-		s_Received = inNotificationDelegate;
 		Debug.Log("OneSignal: init " + appId + (autoRegister ? ", registering" : ""));
 	}
 
@@ -23,8 +19,6 @@ public static class OneSignal
 
 	public static void PostNotification(Dictionary<string, object> data)
 	{
-		string message = string.Join(", ", data.Select(d => d.Key + "=" + d.Value));
-		Debug.Log("OneSignal: post notification " + message);
-		s_Received?.Invoke(message, data, true);
+		Debug.Log("OneSignal: post notification " + string.Join(", ", data.Select(d => d.Key + "=" + d.Value)));
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Smart Localization's LanguageManager: raises OnChangeLanguage when the game's language (I2) changes.
+// Stand-in for Smart Localization's LanguageManager: holds its OnChangeLanguage event (the game switches languages through I2).
 namespace SmartLocalization
 {
 	public delegate void ChangeLanguageEventHandler(LanguageManager thisLanguageManager);
@@ -10,7 +10,5 @@ namespace SmartLocalization
 		public static LanguageManager Instance => s_Instance ??= new LanguageManager();
 
 		public event ChangeLanguageEventHandler OnChangeLanguage;
-
-		internal void ChangeLanguage() => OnChangeLanguage?.Invoke(this);
 	}
 }

@@ -34,6 +34,5 @@ namespace UnityEngine
 
 		public Texture mainTexture { get; set; }
 		public void SetColor(string name, Color value) => m_Colors[name] = value;
-		public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color c) ? c : default;
 	}
 }

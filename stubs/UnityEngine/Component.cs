@@ -54,8 +54,9 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) => Stop(c => c.m_Root == routine);
 		public void StopCoroutine(Coroutine routine) => Stop(c => c == routine);
 
-		/// <summary>Stops the coroutines of the iterator method of that name.</summary>
-		public void StopCoroutine(string methodName) => Stop(c => c.m_Root.GetType().Name.StartsWith("<" + methodName + ">"));
+		/// <summary>Stops the coroutines started by that method's name. As in Unity, one started from an IEnumerator
+		/// is not among them, and every coroutine here is.</summary>
+		public void StopCoroutine(string methodName) { }
 
 		public void StopAllCoroutines() => Stop(c => true);
 

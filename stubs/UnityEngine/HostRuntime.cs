@@ -26,7 +26,9 @@ namespace UnityEngine
 		internal static readonly HashSet<string> s_GuiClicks = new HashSet<string>();
 		internal static string s_GuiText;
 		static string s_DataDir, s_AssetsDir;
-		static bool s_Logging;
+		[ThreadStatic] static bool s_Logging;
+		/// <summary>The thread that runs the frames: log callbacks are called on it only, as in Unity.</summary>
+		static int s_MainThread;
 
 		public static List<string> Log { get; } = new List<string>();
 
@@ -173,6 +175,7 @@ namespace UnityEngine
 		/// <summary>One frame of 1/60 s.</summary>
 		public static void RunFrame()
 		{
+			s_MainThread = Environment.CurrentManagedThreadId;
 			if (s_LoadScene != null) LoadNow();
 			Time.Advance();
 			bool started; // an object destroyed before its Start (e.g. in Awake) never starts, as in Unity
@@ -284,6 +287,7 @@ namespace UnityEngine
 
 		public static void Quit()
 		{
+			if (HasQuit) return;
 			foreach (MonoBehaviour mb in Behaviours())
 				if (mb.m_Live) Call(mb, "OnApplicationQuit");
 			PlayerPrefs.Save();
@@ -312,6 +316,7 @@ namespace UnityEngine
 			Application.s_LogCallback = null;
 			PlayerPrefs.s_Path = null;
 			IronSource.AdsAvailable = true;
+			UnityEngine.Purchasing.UnityPurchasing.payNext = false;
 			IronSource.VideosSkipped = false;
 			Facebook.Unity.FB.LogOut();
 			lock (Log) Log.Clear();
@@ -329,7 +334,7 @@ namespace UnityEngine
 				Log.Add(line);
 				if (Log.Count > 1000) Log.RemoveRange(0, Log.Count - 1000);
 			}
-			if (s_Logging || Application.s_LogCallback == null) return;
+			if (s_Logging || Application.s_LogCallback == null || Environment.CurrentManagedThreadId != s_MainThread) return;
 			s_Logging = true;
 			try { Application.s_LogCallback(text, stack, type); }
 			finally { s_Logging = false; }

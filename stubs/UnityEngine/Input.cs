@@ -17,7 +17,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
-		static bool s_Mouse, s_MouseDown, s_MouseUp;
+		static bool s_Mouse;
 
 		public static Touch[] touches { get; private set; } = new Touch[0];
 		public static bool multiTouchEnabled { get; set; } = true;
@@ -38,22 +38,17 @@ namespace UnityEngine
 		public static void SetMouse(Vector3 position, bool buttonDown)
 		{
 			mousePosition = position;
-			if (buttonDown == s_Mouse) return;
 			s_Mouse = buttonDown;
-			if (buttonDown) s_MouseDown = true; else s_MouseUp = true;
 		}
 
 		public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => s_Up.Contains(key);
 		public static bool GetMouseButton(int button) => button == 0 && s_Mouse;
-		public static bool GetMouseButtonDown(int button) => button == 0 && s_MouseDown;
-		public static bool GetMouseButtonUp(int button) => button == 0 && s_MouseUp;
 
 		internal static void EndFrame()
 		{
 			s_Down.Clear();
 			s_Up.Clear();
-			s_MouseDown = s_MouseUp = false;
 			touches = touches.Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
 				.Select(t => { t.phase = TouchPhase.Stationary; return t; }).ToArray();
 		}

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	/// <summary>An orthographic camera looking down -z from its transform position.</summary>
+	/// <summary>An orthographic camera looking along +z from its transform position.</summary>
 	public class Camera : Behaviour
 	{
 		float? m_Aspect;

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are the builders the host registered (HostRuntime.RegisterScene).
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
+	public enum LoadSceneMode { Single }
 
 	public struct Scene
 	{

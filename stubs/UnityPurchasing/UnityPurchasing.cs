@@ -44,7 +44,7 @@ namespace UnityEngine.Purchasing
 
 	public static class UnityPurchasing
 	{
-		static bool payNext;
+		internal static bool payNext;
 		static int transactions;
 
 		/// <summary>Test-only: the next purchase is paid (ProcessPurchase) instead of declined.</summary>
