@@ -77,7 +77,11 @@ namespace Host
 			particles.SetActive(false);
 			Set(view, "m_VolcanoParticles", Add<ParticleSystem>(particles));
 			Set(view, "starsDisplay", Add<StarsDisplay>(stars));
-			Add<RateUsPopUp>(Obj("RateUs", go));
+			var rateUs = Obj("RateUs", go);
+			var rate = Add<RateUsPopUp>(rateUs);
+			Label("RateUsMessage", rateUs, "Do you like the game? Rate it!");
+			Btn("RateButton", rateUs, rate.DoRate);
+			Btn("LaterButton", rateUs, rate.DoLater);
 			return go;
 		}
 

@@ -63,20 +63,19 @@ public class FrozenLineEvent : GridEvent
     {
         if (IsColumn)
         {
-            Grid.blockLst.SetColBlockedStatus(cellIndex, blocked);
+            Grid.blockLst.SetColFrozenStatus(cellIndex, blocked);
         }
         else
         {
-            Grid.blockLst.SetRowBlockedStatus(TileRow, blocked);
+            Grid.blockLst.SetRowFrozenStatus(TileRow, blocked);
         }
     }
 
     /// <summary>
-    /// Blocks the line again each turn, as a hiding wolf clears the blocks of its row and column.
+    /// The line only holds still while the ice stands; nothing happens on its turn.
     /// </summary>
     protected override void DoEventImpl()
     {
-        SetBlocked(true);
     }
 
     public override void DestroyGridEvent()

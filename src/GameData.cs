@@ -41,6 +41,11 @@ public class GameData
     /// Levels that already gave their three-star carrot.
     /// </summary>
     [JsonProperty] private List<int> carrotLevels = new List<int>();
+    /// <summary>
+    /// A win not yet counted in the win bonus. The results popup sets itself up again each time a
+    /// popup over it closes, and the win must count once.
+    /// </summary>
+    private bool winBonusPending;
 
     // Sound settings: 0 is on.
     public int musicEnabled;
@@ -240,6 +245,7 @@ public class GameData
         stat.BestStars = Math.Max(stat.BestStars, stars);
         stat.BestScore = Math.Max(stat.BestScore, score);
         UnlockLevel(CurrentWorldId, levelId + 1, false);
+        winBonusPending = true;
         if (save)
             Save();
         return isNewBest;
@@ -279,10 +285,13 @@ public class GameData
     }
 
     /// <summary>
-    /// Adds the won level's score to the win bonus; reaching the bonus-carrot score earns a carrot.
+    /// Adds the won level's score to the win bonus, once a win; reaching the bonus-carrot score earns
+    /// a carrot.
     /// </summary>
     public void UpdateWinBonus()
     {
+        if (!winBonusPending)
+            return;
         winBonus += GetLevelScore();
         IsScoreCarrotEarned = bonusCarrotScore != Constants.kNoBonusCarrotScore && winBonus >= bonusCarrotScore;
     }
@@ -297,10 +306,13 @@ public class GameData
 
     /// <summary>
     /// Gives the current level's carrot and the score carrot when earned. The bonus-carrot score
-    /// then doubles, and after kLastBonusCarrotScore no more are given.
+    /// then doubles, and after kLastBonusCarrotScore no more are given. Once a win.
     /// </summary>
     public void TryToGiveBonusCarrot()
     {
+        if (!winBonusPending)
+            return;
+        winBonusPending = false;
         int count = 0;
         if (IsCarrotEarned(CurrentLevelId))
         {

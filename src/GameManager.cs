@@ -266,7 +266,7 @@ public class GameManager : MonoBehaviour
 				GameMap map = gameGrid.CurrentMap;
 
 				for (int i = 0; i < map.Effectors.Length; i++) {
-						var item = map.Effectors[i];
+						MapLineEffectors item = (MapLineEffectors)map.Effectors.GetValue(i);
 						GridEvent gEvent = gridEventFactory.GetGridEvent(gameGrid, map, item, i, 0);
 						if (gEvent != null) {
 								gTimer.AddEvent(gEvent);

@@ -12,12 +12,15 @@ public class IngameMenuView : BasePopupView
     }
 
     /// <summary>
-    /// Pauses the game and opens the pause popup over this menu.
+    /// Pauses a running game and opens the pause popup over this menu.
     /// </summary>
     public void OnPauseClick()
     {
         SFX.ClickMenu();
         GameManager.Instance.OnButtonPause();
-        UIViewManager.Instance.ShowScreen(ScreenType.Pause);
+        if (GameManager.Instance.CurrentState == GameManager.State.PAUSE)
+        {
+            UIViewManager.Instance.ShowScreen(ScreenType.Pause);
+        }
     }
 }

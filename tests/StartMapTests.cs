@@ -232,7 +232,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void GameData_StarsScoreAndBonusCarrotsFollowTheMovesAndAreGivenOnce()
+		public void GameData_StarsScoreAndBonusCarrotsFollowTheMovesAndAreGivenOnceAWin()
 		{
 			using (var game = new Game().Start())
 			{
@@ -246,12 +246,17 @@ namespace Tests
 				Assert.Equal(1, data.GetLevelStars());
 				Assert.Equal(150, data.GetLevelScore());
 				Assert.False(data.IsCarrotEarned(0));
+				data.SetLevelPassedStat(0, 1, 150, 10, false);
 				data.UpdateWinBonus();
 				Assert.True(data.IsScoreCarrotEarned);
 				data.TryToGiveBonusCarrot();
 				Assert.Equal(4, data.Carrots);
+				data.UpdateWinBonus();
+				data.TryToGiveBonusCarrot();
+				Assert.Equal(4, data.Carrots);
 				GameGrid.Instance.MovesSinceStart = 0;
 				Assert.True(data.IsCarrotEarned(0));
+				data.SetLevelPassedStat(0, 3, 450, 0, false);
 				data.UpdateWinBonus();
 				data.TryToGiveBonusCarrot();
 				Assert.Equal(6, data.Carrots);
