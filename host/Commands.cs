@@ -37,6 +37,8 @@ namespace Host
 					var target = Find(string.Join(" ", words.Skip(1)));
 					if (target == null)
 						m_Out.WriteLine("no such object on screen: " + string.Join(" ", words.Skip(1)));
+					else if (BehindPopup(target))
+						m_Out.WriteLine("behind the popup " + UIViewManager.Instance.TopScreen.Type + ": " + target.name);
 					else
 						HostRuntime.Tap(target);
 					break;
@@ -118,6 +120,20 @@ namespace Host
 		public static GameObject Find(string name)
 		{
 			return HostRuntime.AllObjects().LastOrDefault(o => o.name == name && o.activeInHierarchy);
+		}
+
+		/// <summary>
+		/// A popup over the base screen covers the scene; the panels kept across scenes stay above it.
+		/// </summary>
+		static bool BehindPopup(GameObject target)
+		{
+			var ui = UIViewManager.Instance;
+			if (ui == null || ui.Count < 2)
+				return false;
+			for (var t = target.transform; t != null; t = t.parent)
+				if (t == ui.TopScreen.transform || t.name == Popups.PanelsCanvas)
+					return false;
+			return true;
 		}
 
 		/// <summary>What the screen would show, as text.</summary>

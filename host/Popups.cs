@@ -8,6 +8,8 @@ namespace Host
 {
 	public static class Popups
 	{
+		public const string PanelsCanvas = "PanelsCanvas";
+
 		public static UIScreensList MakeAll()
 		{
 			var list = ScriptableObject.CreateInstance<UIScreensList>();
@@ -190,7 +192,7 @@ namespace Host
 		/// <summary>The stats panel, the detailed lives panel and the no-internet view: one canvas kept across scenes.</summary>
 		public static void PersistentPanels()
 		{
-			var canvasGo = StartScene.Canvas("PanelsCanvas");
+			var canvasGo = StartScene.Canvas(PanelsCanvas);
 			var stats = Obj("StatsPanel", canvasGo);
 			var carrot = Obj("FlyingCarrot", stats);
 			carrot.SetActive(false);
