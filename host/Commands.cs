@@ -176,7 +176,11 @@ namespace Host
 					var events = (IList)typeof(GameGridTimer).GetField("eventsList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(timer);
 					foreach (GridEvent e in events)
 						if (!e.Destroyed)
-							sb.AppendLine("  obstacle " + e.GetType().Name.Replace("Event", "") + " at map x " + e.GetCoords().X + ", y " + e.GetCoords().Y + (e.IsHidden() ? " (hidden)" : ""));
+						{
+							var at = e.GetCoords();
+							string where = (at.X >= 0 ? " column " + at.X : "") + (at.Y >= 0 ? " row " + (grid.Height - at.Y - 1) : "");
+							sb.AppendLine("  obstacle " + e.GetType().Name.Replace("Event", "") + where + (e.IsHidden() ? " (hidden)" : ""));
+						}
 				}
 				if (GameManager.Instance != null)
 					sb.AppendLine("moves left: " + GameManager.Instance.MovesLeft + (grid.IsCompleted() ? " (picture complete)" : ""));
