@@ -40,16 +40,9 @@ namespace UnityEngine
 		}
 
 		public bool isDone => m_Done;
-		/// <summary>A coroutine that yields on the request waits for its answer within the frame, so runs repeat
-		/// whatever the network's speed.</summary>
-		public override bool keepWaiting
-		{
-			get
-			{
-				m_Task.Wait();
-				return false;
-			}
-		}
+		/// <summary>A coroutine that yields on the request waits up to a frame's time for its answer in each frame, so
+		/// a quick answer comes in the frame it is asked for and a slow one lets game time pass as real time does.</summary>
+		public override bool keepWaiting => !m_Task.Wait(TimeSpan.FromSeconds(1 / 60.0));
 
 		/// <summary>Null on success; the failure or the HTTP status otherwise.</summary>
 		public string error => m_Done ? m_Error : null;
