@@ -125,6 +125,7 @@ namespace Host
 			{
 				int level = index * LevelsPerBlock + i + 1;
 				var button = Btn("Level" + level, block);
+				button.gameObject.tag = "LevelButton";
 				button.transform.localPosition = new Vector3(0, (i + 0.5f) * BlockHeight / LevelsPerBlock, 0);
 				var starsBack = new Image[3];
 				var starsActive = new Image[3];
