@@ -57,7 +57,7 @@ namespace Host
 			right.transform.localPosition = new Vector3(Screen.width, 0, 0);
 			var tutorial = Obj("TutorialRoot", canvasGo);
 			var finger = Obj("TutorialFinger", canvasGo);
-			var manager = Add<GameManager>(board, ("movesCounter", moves), ("labelCenter", Popups.CenterMessage(canvasGo)),
+			Add<GameManager>(board, ("movesCounter", moves), ("labelCenter", Popups.CenterMessage(canvasGo)),
 				("labelTime", time), ("bottomMenuBlock", bottom), ("gameFieldRoot", field), ("tutorialRoot", tutorial),
 				("tutorialFingerRoot", finger), ("faderImage", Img("Fader", canvasGo)),
 				("LeftCloudBlock", left), ("RightCloudBlock", right), ("levelNo", levelNo), ("bestInfo", best),

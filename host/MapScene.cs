@@ -35,13 +35,14 @@ namespace Host
 			// Rankings: the App42 boards of passed levels, and the legacy Facebook friends board.
 			var rankings = Obj("Rankings", canvasGo);
 			var rootList = Obj("root_list", rankings).transform;
-			GlobalRankings global = null;
-			var friends = Btn("FriendsRankingButton", rankings, () => global.btnShowFriends());
-			var world = Btn("WorldRankingButton", rankings, () => global.btnShowWorld());
+			var friends = Btn("FriendsRankingButton", rankings);
+			var world = Btn("WorldRankingButton", rankings);
 			Add<Animation>(friends.gameObject);
 			Add<Animation>(world.gameObject);
-			global = Add<GlobalRankings>(rankings, ("userItemPrefab", Prefabs.RankingItem), ("root_list", rootList),
+			var global = Add<GlobalRankings>(rankings, ("userItemPrefab", Prefabs.RankingItem), ("root_list", rootList),
 				("buttons", new[] { friends.gameObject, world.gameObject }), ("waitingObject", Obj("Waiting", rankings)));
+			friends.onClick.AddListener(global.btnShowFriends);
+			world.onClick.AddListener(global.btnShowWorld);
 			FacebookBoard(canvasGo);
 			Legacy(canvasGo);
 			Add<SocialLogo>(Obj("SocialLogo", canvasGo, false), ("logo", Obj("Logo", canvasGo)), ("clicksToLogo", 3));

@@ -196,10 +196,9 @@ namespace Host
 			var stats = Obj("StatsPanel", canvasGo);
 			var carrot = Obj("FlyingCarrot", stats);
 			carrot.SetActive(false);
-			StatsPanelView statsView = null;
-			Btn("LivesButton", stats, () => statsView.OnLivesClick());
-			statsView = Add<StatsPanelView>(stats, ("m_LivesLabel", Label("Lives", stats)), ("m_CarrotsLabel", Label("Carrots", stats)),
+			var statsView = Add<StatsPanelView>(stats, ("m_LivesLabel", Label("Lives", stats)), ("m_CarrotsLabel", Label("Carrots", stats)),
 				("m_ScoreLabel", Label("Score", stats)), ("m_FlyingCarrot", carrot));
+			Btn("LivesButton", stats, statsView.OnLivesClick);
 
 			var noInternet = Obj("NoInternet", canvasGo);
 			var noInternetView = Add<NoInternetConnectionView>(noInternet);
