@@ -343,10 +343,18 @@ public class GameGrid : MonoBehaviour
 	{
 		dragX = Mathf.RoundToInt( local.x / CellSizeUnits + ( Width - 1 ) * 0.5f );
 		dragY = Mathf.RoundToInt( local.y / CellSizeUnits + ( Height - 1 ) * 0.5f );
-		dragging = !DisabledControl && !settling && dragX >= 0 && dragX < Width && dragY >= 0 && dragY < Height;
+		dragging = !DisabledControl && !settling && !IsUnderPopup() && dragX >= 0 && dragX < Width && dragY >= 0 && dragY < Height;
 		dragStart = local;
 		dragOffset = 0f;
 		locked = false;
+	}
+
+	/// <summary>
+	/// A popup over the in-game screen (Pause, Fail, Debriefing, ...) takes the touch, not the board.
+	/// </summary>
+	private bool IsUnderPopup()
+	{
+		return UIViewManager.Instance != null && UIViewManager.Instance.Count > 1;
 	}
 
 	private void Drag( Vector3 local )

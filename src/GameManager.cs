@@ -463,6 +463,7 @@ public class GameManager : MonoBehaviour
 				}
 				InputManager.Instance.ReleaseGameMoves();
 				if (ActiveBooster != null) {
+					gameData.ReceiveCarrots(ActiveBooster.Price);
 					ActiveBooster.Deactivate();
 				}
 				break;

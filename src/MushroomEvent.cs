@@ -297,6 +297,6 @@ public class MushroomEvent : GridEvent
     public override void DestroyGridEvent()
     {
         base.DestroyGridEvent();
-        Map.enemies[enemyIndex].IsAlive = true;
+        Map.enemies[enemyIndex].IsAlive = false;
     }
 }

@@ -141,7 +141,7 @@ public class PausePopupView : BasePopupView
     }
 
     /// <summary>
-    /// The game resumes only after the hide animation finishes, and only for continue. Restart
+    /// The game resumes only after the hide animation finishes, and only for continue or back. Restart
     /// handles its own flow.
     /// </summary>
     protected override void OnHideAnimationEnd()
@@ -184,6 +184,7 @@ public class PausePopupView : BasePopupView
 
     public override void SafeClose()
     {
+        m_CloseState = 2;
         Close();
     }
 

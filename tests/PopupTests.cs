@@ -122,6 +122,8 @@ namespace Tests
 			using (var game = InLevel().Run("tap PauseButton", "key escape"))
 			{
 				Assert.Equal(ScreenType.MainUI, game.Top);
+				game.Run("swipe row 0 1", "wait 1");
+				Assert.Equal(1, GameGrid.Instance.MovesSinceStart);
 				game.Run("key escape");
 				Assert.Equal(ScreenType.Confirm, game.Top);
 				game.Run("tap OkButton", "wait 3");
