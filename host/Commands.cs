@@ -1,4 +1,4 @@
-// The typed commands of the host: tap, swipe, key, wait, pause/resume, offline, ads, show, quit.
+// The typed commands of the host: tap, swipe, pick, key, wait, pause/resume, offline, ads, show, quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -49,6 +49,17 @@ namespace Host
 						return true;
 					}
 					Swipe.Do(arg == "row", int.Parse(words[2]), int.Parse(words[3]));
+					break;
+				case "pick":
+					var dropdown = Find(arg)?.GetComponent<Dropdown>();
+					string optionText = string.Join(" ", words.Skip(2));
+					int option = dropdown == null ? -1 : dropdown.options.FindIndex(o => o.text == optionText);
+					if (option < 0 || BehindPopup(dropdown.gameObject))
+					{
+						m_Out.WriteLine("no such dropdown or option on screen: " + string.Join(" ", words.Skip(1)));
+						return true;
+					}
+					dropdown.value = option;
 					break;
 				case "scroll":
 					var scroll = MapManager.Instance != null ? MapManager.Instance.scrollRect : null;

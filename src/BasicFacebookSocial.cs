@@ -90,6 +90,8 @@ public class BasicFacebookSocial : MonoBehaviour
     public void ShareResult(int worldId, int levelId, int moves, int time)
     {
         System.Action shareAction = () => {
+            FB.ShareLink(new Uri(GameSettings.FacebookGameShareURL), Loc.Get("ELEMENTIX"),
+                string.Format("Level {0}: {1} moves, {2} s", levelId, moves, time), new Uri(GameSettings.FacebookGameSharePicture));
         };
         if (!FB.IsLoggedIn)
         {

@@ -595,6 +595,7 @@ public class GameManager : MonoBehaviour
 					                    (int)gameTime);
 
 					PlatformSocial.Instance().RegisterGameFinishStat(gameData.levelsCleared, gameData.totalPlayedTime);
+					PlatformSocial.Instance().trackFinishPlay();
 					leaderBoardSocial.app42SubmitMoves(
 									GameData.CurrentWorldId, 
 									GameData.CurrentLevelId, 

@@ -17,6 +17,7 @@ public class StartMenu : MonoBehaviour {
     public void Start ()
 	{
 		MasterAudio.StartPlaylist("menu");
+		PlatformSocial.Instance().Initialize(null);
 		StartCoroutine(StartingSequence());
 	}
 

@@ -309,17 +309,17 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Social_PlatformScoresArePostedOnceSignedIn()
+		public void Social_ThePlatformSignsInAtStart_AWinPostsItsScoresAndCountsTheFinishedPlay()
 		{
-			using (var game = Map())
+			using (var game = new Game().Start())
 			{
-				bool? signedIn = null;
-				PlatformSocial.Instance().Initialize(r => signedIn = r);
-				PlatformSocial.Instance().RegisterGameFinishStat(500, 99999);
-				PlatformSocial.Instance().ShowLeaderboardUI();
-				Assert.True(signedIn);
-				Assert.True(game.Logged("LEADERBOARD_ID_1 best 500"));
-				Assert.True(game.Logged("LEADERBOARD_ID_2 best 99999"));
+				Assert.True(game.Logged("Result of user authenticate = True"));
+				game.Run("wait 3");
+				BoardTests.SolveFirstLevel(game);
+				game.Run("wait 4");
+				Assert.True(game.Logged("Social: score 1 to LEADERBOARD_ID_1"));
+				Assert.True(game.Logged("Result of post total time = True"));
+				Assert.Equal(1, PlayerPrefs.GetInt("local_player_finishplay"));
 			}
 		}
 
@@ -350,7 +350,7 @@ namespace Tests
 				game.Run("tap SettingsButton");
 				var dropdown = Find<Dropdown>("LanguageDropdown");
 				Assert.Equal(new[] { "English", "Russian" }, dropdown.options.Select(o => o.text));
-				dropdown.value = 1;
+				game.Run("pick LanguageDropdown Russian");
 				Assert.Equal("Пазл", Loc.Get("ELEMENTIX"));
 				var klingon = Commands.Find("EnglishButton").GetComponent<I2.Loc.SetLanguage>();
 				klingon._Language = "Klingon";
@@ -360,7 +360,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Debug_GamesGeneratorNeedsTheAdminKey_ThenCreatesEveryLevelGame_TestShareLogsIn()
+		public void Debug_GamesGeneratorNeedsTheAdminKey_ThenCreatesEveryLevelGame_TestShareLogsInAndShares()
 		{
 			using (var game = Map())
 			{
@@ -380,6 +380,7 @@ namespace Tests
 
 				game.Run("tap TestShareButton");
 				Assert.True(BasicFacebookSocial.Instance.IsLoggedIn);
+				Assert.True(game.Logged("shared \"Picture puzzle\": Level 1: 40 moves, 909 s https://apps.facebook.com/your_game_app/"));
 			}
 		}
 

@@ -84,6 +84,10 @@ namespace Facebook.Unity
 			callback?.Invoke(result);
 		}
 
+		/// <summary>Logs the link shared on the player's feed; nothing leaves the machine.</summary>
+		public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null) =>
+			Debug.Log("Facebook: " + (IsLoggedIn ? s_Name + " shared \"" + contentTitle + "\": " + contentDescription + " " + contentURL + " " + photoURL : "share refused, not logged in"));
+
 		// The local player has no picture online, so no request leaves the machine.
 		static string PictureUrl => string.Empty;
 

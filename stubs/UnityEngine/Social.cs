@@ -36,6 +36,7 @@ namespace UnityEngine
 			public void Authenticate(Action<bool> callback)
 			{
 				authenticated = true;
+				Debug.Log("Social: " + id + " signed in");
 				callback?.Invoke(true);
 			}
 		}
@@ -58,6 +59,7 @@ namespace UnityEngine
 		/// <summary>Fails when the player has not signed in.</summary>
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
+			Debug.Log("Social: achievement " + achievementID + " " + progress + "%" + (s_User.authenticated ? "" : " refused, not signed in"));
 			if (s_User.authenticated)
 			{
 				if (!s_Achievements.TryGetValue(achievementID, out Achievement a)) s_Achievements[achievementID] = a = new Achievement { id = achievementID };
@@ -68,6 +70,7 @@ namespace UnityEngine
 
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
+			Debug.Log("Social: score " + score + " to " + board + (s_User.authenticated ? "" : " refused, not signed in"));
 			if (s_User.authenticated)
 			{
 				if (!s_Scores.TryGetValue(board, out List<long> list)) s_Scores[board] = list = new List<long>();
