@@ -12,6 +12,7 @@ public class HiddenEnemyController : MonoBehaviour
 
 	private bool isHide;
 	private bool isAnimationPlaying;
+	private int animationNumber;
 
 	private bool isHideStep2Started;
 	private bool isShowStep2Started;
@@ -43,6 +44,7 @@ public class HiddenEnemyController : MonoBehaviour
 		DOTweenAnimation animEnemy = enemy.GetComponent<DOTweenAnimation>();
 		lastCallBack = action;
 		isAnimationPlaying = true;
+		animationNumber++;
 		if (hide)
 		{
 			// The hide path relies on DoAfterHide being called from outside, after the
@@ -54,7 +56,7 @@ public class HiddenEnemyController : MonoBehaviour
 			hole.transform.DOScale(1f, 0.25f).OnComplete(()=>Show2Step());
 		}
 
-		yield return CheckCoroutine();
+		yield return CheckCoroutine(animationNumber);
 	}
 
 	/// <summary>
@@ -120,15 +122,15 @@ public class HiddenEnemyController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Watchdog: after 5 seconds, if the animation still counts as playing, it forces the next
-	/// stage so input is not left disabled; it checks only once.
+	/// Watchdog: after 5 seconds, if the animation of that number still counts as playing, it forces
+	/// the next stage so input is not left disabled; it checks only once.
 	/// </summary>
-	private IEnumerator CheckCoroutine()
+	private IEnumerator CheckCoroutine(int number)
 	{
 		while (true)
 		{
 			yield return GlobalActions._wait5Seconds;
-			if (isAnimationPlaying)
+			if (isAnimationPlaying && number == animationNumber)
 			{
 				Debug.LogWarning("Attention! Something stops animation from playing");
 				if (isHide)
