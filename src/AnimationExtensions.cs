@@ -20,6 +20,7 @@ public static class AnimationExtensions {
 		Animator anm = gameObject.GetComponent( typeof(Animator) ) as Animator ;
 		if( anm != null){
 			anm.Play(stateName);
+			yield return null;
 			AnimatorStateInfo ai = anm.GetCurrentAnimatorStateInfo(0);
 			
 			yield return new WaitForSeconds( ai.length );
@@ -70,8 +71,11 @@ public static class AnimationExtensions {
 			onComplete();
 		}
 		} else {
-			// In this branch onComplete is never called.
 			animation.Play (clipName);
+			yield return new WaitForSeconds( animation[clipName].length );
+			if( onComplete != null) {
+				onComplete();
+			}
 		}
 	}
 

@@ -329,7 +329,10 @@ public class ChipController : MonoBehaviour
 				}
 			}
 
-			savedMainColor = mainColor;
+			if ( !isChameleon )
+			{
+				savedMainColor = mainColor;
+			}
 
 			UpdateColor( mainColor );
 		}

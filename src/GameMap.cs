@@ -101,7 +101,7 @@ using System.Collections.Generic;
 		}
 
 		/// <summary>
-		/// Thresholds are checked from the last to the first; with 10, 15, 20 and 12 moves the
+		/// Thresholds are checked from the last to the first; with 20, 15, 10 and 12 moves the
 		/// result is 2 stars, and never fewer than 1.
 		/// </summary>
 		public int StarsEarned( int moves )
@@ -154,7 +154,7 @@ using System.Collections.Generic;
 		private MapLineEffectors GetEffector( int pos, bool isRow = true  )
 		{
 			int offset = 0;
-			if ( !isRow )
+			if ( isRow )
 			{
 				offset += width;
 			}

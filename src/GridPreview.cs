@@ -65,6 +65,9 @@ public class GridPreview: MonoBehaviour
 	void generateMesh()
 	{
 		mesh.Clear();
+		verts.Clear();
+		tris.Clear();
+		cols.Clear();
 
 		Vector3 offset = Vector3.zero;
 		

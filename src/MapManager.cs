@@ -53,7 +53,6 @@ public class MapManager : MonoBehaviour {
 		 
 	void Start () {
 		blocksOnMap = new List<MapBlock>();
-		ChangeBackUIColorByLevel(GameData.Get().lastUnlockLevelId);
 		// Block placement reads rect heights, so it runs at end of frame, not inside Start.
 		GlobalActions.Instance.InvokeWithDelay(() => {
 			if(firstLaunch){
@@ -64,6 +63,7 @@ public class MapManager : MonoBehaviour {
 				InitMapBlocks(GameData.Get().lastOpenedLevelId);
 				PositionOnLastUnlockLevel(GameData.Get().lastOpenedLevelId);
 			}
+			ChangeBackUIColorByLevel(GameData.Get().lastUnlockLevelId);
 		}, GlobalActions._waitForEndOfFrame);
 	}
 
