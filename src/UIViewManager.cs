@@ -202,15 +202,18 @@ public class UIViewManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Instantiation and showing happen at two successive frame ends. The busy check inside
-    /// ShowScreen(GameObject) runs only at the second step.
+    /// Instantiation and showing happen at two successive frame ends. The busy check runs only at
+    /// the second step, and a screen refused there is destroyed.
     /// </summary>
     private IEnumerator ShowScreenRoutine(ScreenType type, Transform parent)
     {
         yield return GlobalActions._waitForEndOfFrame;
         var go = InstantiateAndSetup(type, parent);
         yield return GlobalActions._waitForEndOfFrame;
-        ShowScreen(go);
+        if (IsBusy)
+            Destroy(go);
+        else
+            ShowScreen(go);
     }
 
     IEnumerator DeviceOrientationChecker(float period)
@@ -324,8 +327,8 @@ public class UIViewManager : MonoBehaviour
             // one that was beneath it.
             m_UIScreenStack.Remove(type);
             type.Hide(OnHide);
+            IsBusy = true;
         }
-        IsBusy = true;
         Debug.Log(this);
     }
 

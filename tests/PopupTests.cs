@@ -169,7 +169,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Stack_BusyDropsAShowOnlyTheTopHidesAndADuplicateIsItsOwnScreen()
+		public void Stack_BusyDropsAShowOnlyTheTopHidesADuplicateIsItsOwnScreenAndAPersistentTopClearsTheStack()
 		{
 			using (var game = OnMap())
 			{
@@ -179,6 +179,7 @@ namespace Tests
 				game.Run("wait 1");
 				Assert.Equal(ScreenType.Settings, game.Top);
 				Assert.False(ui.Contains(ScreenType.Shop));
+				Assert.Null(Host.Commands.Find("ShopPopup(Clone)"));
 				var settings = ui.TopScreen;
 				ui.ShowScreen(ScreenType.Shop);
 				game.Run("wait 1");
@@ -194,6 +195,13 @@ namespace Tests
 				game.Run("key escape", "wait 1");
 				Assert.Equal(ScreenType.Shop, game.Top);
 				Assert.True(copy == null);
+				typeof(BasePopupView).GetField("m_IsPersistent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(ui.TopScreen, true);
+				ui.HideScreen(ui.TopScreen.gameObject);
+				game.Run("wait 1");
+				Assert.Equal(0, ui.Count);
+				ui.ShowScreen(ScreenType.Settings);
+				game.Run("wait 1");
+				Assert.True(ui.Contains(ScreenType.Settings));
 			}
 		}
 
