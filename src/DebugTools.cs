@@ -17,6 +17,8 @@ public class DebugTools : MonoBehaviour
 	#region private:
 
 	static DebugTools instance = null;
+	// The tool whose HandleLog is the log callback; destroying it removes the callback.
+	static DebugTools logOwner = null;
 	
 	#region members
 	private GameObject debugUiRoot;
@@ -60,7 +62,10 @@ public class DebugTools : MonoBehaviour
 			logStrings = new StringBuilder();
 			logMsgLabel = debugUiRoot.transform.Find("LoggerPage/logPanel/log_msg").GetComponent(typeof( UILabel )) as UILabel ;
 			if (routeSystemLogs)
+			{
 				Application.RegisterLogCallback(HandleLog);
+				logOwner = this;
+			}
 		}
 		else
 		{
@@ -110,6 +115,12 @@ public class DebugTools : MonoBehaviour
 	void Start()
 	{
 		showPage("Logger");
+	}
+
+	void OnDestroy()
+	{
+		if (logOwner == this)
+			Application.RegisterLogCallback(null);
 	}
 	
 	void Update()
