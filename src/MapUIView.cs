@@ -138,6 +138,7 @@ public class MapUIView : BasePopupView
         else
         {
             m_extraLifeBtnInteractable = false;
+            TimerManager.Instance.RemoveListener(FreeLifeForAdTimer);
             TimeLeftToFreeLifeForAdGet = livesM.TimeLeftToFreeLifeForAdGet;
             if (TimeLeftToFreeLifeForAdGet.TotalSeconds > 0)
             {
