@@ -12,6 +12,7 @@ public float timeoutForAutoClose = 20.0f;
 
 float timeOnShow;
 bool requestedHide;
+Coroutine hideRoutine;
 static Action OnTimeout;
 
 // Use this for initialization
@@ -75,7 +76,7 @@ public void setMessageAndHide(string message, float timeout = 3.0f) {
 
 	mainMessage.text = message;
 
-	StartCoroutine(hideAfterTime(timeout));
+	hideRoutine = StartCoroutine(hideAfterTime(timeout));
 }
 
 System.Collections.IEnumerator hideAfterTime(float t) {
@@ -88,6 +89,10 @@ System.Collections.IEnumerator hideAfterTime(float t) {
 
 public void show() {
 
+	// A newer message cancels the timed hide of an earlier one.
+	if (hideRoutine != null) {
+		StopCoroutine(hideRoutine);
+	}
 	if (gameObject.activeSelf) {
 		return;
 	}
