@@ -223,6 +223,7 @@ public class GameManager : MonoBehaviour
 		private void OnDestroy()
 		{
 				_instance = null;
+				BasicFacebookSocial.Instance.OnUserLoggedIn -= onFbUserAuthenticated;
 				SmartLocalization.LanguageManager.Instance.OnChangeLanguage -= onLanguageChange;
 		}
 
@@ -242,12 +243,11 @@ public class GameManager : MonoBehaviour
 				ColorizeBackground();
 
 				// The branch and the two lines after it both enter SHUFFLING. setState ignores the
-				// repeat, but StartLevel is called twice on the tutorial-passed path.
+				// repeat, and StartLevel is called once on either path.
 				if (!gameData.IsTutorialPassed) {
 						setState(State.TUTORIAL_BEGIN);
 				} else {
 						setState(State.SHUFFLING);
-						GameAnalytics.Instance.StartLevel();
 				}
 				setState(State.SHUFFLING);
 				GameAnalytics.Instance.StartLevel();

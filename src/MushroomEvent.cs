@@ -184,8 +184,11 @@ public class MushroomEvent : GridEvent
                 break;//just outer loop break
             }
         }
-        Map.enemies[enemyIndex].X = x;
-        Map.enemies[enemyIndex].Y = y;
+        if (positionFound)
+        {
+            Map.enemies[enemyIndex].X = x;
+            Map.enemies[enemyIndex].Y = y;
+        }
         return positionFound;
     }
 

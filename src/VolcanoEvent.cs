@@ -79,7 +79,7 @@ public class VolcanoEvent : GridEvent
         generator = new System.Random();
 
         // EVENT CAN BE DESTROYED IN CONSTRUCTOR (look at DestroyAll())
-        if (X > Map.width)
+        if (X >= Map.width)
         {
             DestroyAll();
         }
@@ -93,8 +93,8 @@ public class VolcanoEvent : GridEvent
 
     private void CreateGO()
     {
-        // Columns at or past the width get no object; DoEventImpl then sees GO still null and
-        // destroys the event.
+        // Columns at or past the width get no object; the constructor has already destroyed such
+        // an event.
         if ((X >= Map.width))
         {
             return;

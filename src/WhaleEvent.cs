@@ -43,6 +43,7 @@ public class WhaleEvent: FishEvent
 
         if(!isFountainShouldBegin)
             return;
+        isFountainShouldBegin = false;
 
         if( GameManager.Instance.CurrentState != GameManager.State.RUNNING)
             return;

@@ -51,8 +51,6 @@ public class WolfEvent : GridEvent
 		GO								= GameObject.Instantiate(mainPrefab, Grid.GetTilesParent());
 		Map.enemies[enemyIndex].IsAlive = true;
 
-        shown = false;
-
         tk2dSprite sprite = GO.GetComponent(typeof(tk2dSprite)) as tk2dSprite;
 		// Size derived from the tile scale.
 		GO.transform.localScale				= Grid.GetTilesScale() * 35f;
@@ -143,9 +141,12 @@ public class WolfEvent : GridEvent
 			}
 		}
 
-		// X and Y are written even on failure, leaving the last candidate coordinates.
-		Map.enemies[enemyIndex].X = x;
-		Map.enemies[enemyIndex].Y = y;
+		// X and Y are written only on success; on failure the creature keeps its cell.
+		if (result)
+		{
+			Map.enemies[enemyIndex].X = x;
+			Map.enemies[enemyIndex].Y = y;
+		}
 
 		return result;
 	}

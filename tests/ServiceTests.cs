@@ -309,7 +309,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void Social_ThePlatformSignsInAtStart_AWinPostsItsScoresAndCountsTheFinishedPlay()
+		public void Social_ThePlatformSignsInAtStart_AWinPostsItsScoresAndCountsTheFinishedPlay_TheLeftLevelSubmitsNoMoreAtLogin()
 		{
 			using (var game = new Game().Start())
 			{
@@ -320,6 +320,9 @@ namespace Tests
 				Assert.True(game.Logged("Social: score 1 to LEADERBOARD_ID_1"));
 				Assert.True(game.Logged("Result of post total time = True"));
 				Assert.Equal(1, PlayerPrefs.GetInt("local_player_finishplay"));
+				game.Run("tap TakeButton", "wait 2", "tap MainMenuButton", "wait 3", "tap FriendsLeaderboardButton", "tap FacebookLoginButton", "wait 2");
+				Assert.True(BasicFacebookSocial.Instance.IsLoggedIn);
+				Assert.False(game.Logged("Submit score for this game"));
 			}
 		}
 
