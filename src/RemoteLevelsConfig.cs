@@ -33,6 +33,8 @@ public class RemoteLevelsConfig : MonoBehaviour
 
 	private bool isZipDownloadStarted;
 
+    private Coroutine updateCoroutine;
+
     private LoadingBarViewPopups loadingBar;
 
     private void Start()
@@ -52,7 +54,7 @@ public class RemoteLevelsConfig : MonoBehaviour
 
 	public void UpdateAllLevels()
     {
-        StartCoroutine(StartUpdateProcess());
+        updateCoroutine = StartCoroutine(StartUpdateProcess());
         StartCoroutine(StartShowingLoadingBar());
     }
 
@@ -93,10 +95,7 @@ public class RemoteLevelsConfig : MonoBehaviour
 
             if (serverVersion > GameData.Get().levelsVersion)
             {
-                GameData.Get().levelsVersion = serverVersion;
-                GameData.Get().Save();
-
-                yield return LoadAndCacheLevels();
+                yield return LoadAndCacheLevels(serverVersion);
             }
         }
         else
@@ -110,7 +109,7 @@ public class RemoteLevelsConfig : MonoBehaviour
         isInited = true;
     }
 
-    private IEnumerator LoadAndCacheLevels()
+    private IEnumerator LoadAndCacheLevels(int serverVersion)
     {
         string zipFilename = PathToTempFile + zipName;
         if (File.Exists(zipFilename))
@@ -120,6 +119,7 @@ public class RemoteLevelsConfig : MonoBehaviour
 
 
         bool isZipDownloaded = false;
+        bool isZipFailed = false;
         int downloadProgress = 0;
 
         WebClient wc = new WebClient();
@@ -136,6 +136,7 @@ public class RemoteLevelsConfig : MonoBehaviour
             isZipDownloaded = true;
             if (e.Error != null)
             {
+                isZipFailed = true;
                 if (!string.IsNullOrEmpty(e.Error.ToString()))
                 {
                     Debug.LogErrorFormat("Error during zip download process: {0}", e.Error);
@@ -157,6 +158,14 @@ public class RemoteLevelsConfig : MonoBehaviour
         {
             loadingBar.ShowLoadingPercents(downloadProgress);
             yield return GlobalActions._waitForEndOfFrame;
+        }
+        wc.Dispose();
+
+        // A failed download leaves no zip to extract; the version stays, so the next start tries again.
+        if (isZipFailed)
+        {
+            loadingBar.HideLoadingPercents();
+            yield break;
         }
 
         ZipFile zf = new ZipFile(zipFilename);
@@ -186,8 +195,11 @@ public class RemoteLevelsConfig : MonoBehaviour
             loadingBar.ShowLoadingPercents(extractProgress);
             yield return GlobalActions._waitForEndOfFrame;
         }
+        zf.Dispose();
 
         Debug.Log("Levels were extracted from zip !");
+        GameData.Get().levelsVersion = serverVersion;
+        GameData.Get().Save();
 
         loadingBar.HideLoadingPercents();
     }
@@ -253,7 +265,7 @@ public class RemoteLevelsConfig : MonoBehaviour
             NoInternetConnectionView.Instance.Show();
 			isUpdateCompleted = true;
 			isInited = true;
-			StopCoroutine("StartUpdateProcess");
+			StopCoroutine(updateCoroutine);
         }
     }
 }

@@ -146,7 +146,7 @@ namespace Tests
 		[Fact]
 		public void LevelUpdate_AZipThatNeverComesShowsTheNoInternetViewAfterFiveSeconds_TheBuiltInLevelsPlay()
 		{
-			using (var server = new LevelsServer("1", answerZip: false))
+			using (var server = new LevelsServer("1", zip: 0))
 			using (var game = Seeded("\"launches\":0"))
 			{
 				game.Start();
@@ -157,11 +157,30 @@ namespace Tests
 				game.Run("wait 2");
 				Assert.Equal("InGame", game.Scene);
 				Assert.Equal(15, GameManager.Instance.MovesLeft);
-				// The dropped request ends the download on its thread: wait for its log line, so that it lands in this test.
-				server.Dispose();
+				// The zip that comes after the view is neither extracted nor counted as the new version.
+				server.AnswerZip();
 				var clock = Stopwatch.StartNew();
 				while (!HostRuntime.Log.ToArray().Any(l => l.Contains("ip was downloaded") || l.Contains("zip download")) && clock.Elapsed.TotalSeconds < 10)
 					HostRuntime.RunFrame();
+				game.Run("wait 1");
+				Assert.False(File.Exists(Path.Combine(game.DataDir, "level_016.json")));
+				Assert.Equal(0, GameData.Get().levelsVersion);
+			}
+		}
+
+		[Fact]
+		public void LevelUpdate_AFailedZipDownloadEndsTheUpdate_TheVersionIsNotKeptSoTheNextStartTriesAgain()
+		{
+			using (var server = new LevelsServer("1", zip: 404))
+			using (var game = Seeded("\"launches\":0"))
+			{
+				game.Start();
+				RunUntilLevelsInitialized();
+				Assert.True(game.Logged("Levels loading process was completed"));
+				Assert.False(game.Logged("ZipException"));
+				Assert.Equal(0, GameData.Get().levelsVersion);
+				game.Run("wait 2");
+				Assert.Equal(15, GameManager.Instance.MovesLeft);
 			}
 		}
 
@@ -340,14 +359,16 @@ namespace Tests
 			Assert.True(RemoteLevelsConfig.Instance.IsInitialized);
 		}
 
-		/// <summary>The levels server on a free local port, set as LEVELS_URL: the test output's Assets/LevelsServer, with this version (null: none); answerZip false leaves the zip's request unanswered.</summary>
+		/// <summary>The levels server on a free local port, set as LEVELS_URL: the test output's Assets/LevelsServer, with this version (null: none); zip 404 answers the zip's request as not found, 0 holds it until AnswerZip.</summary>
 		sealed class LevelsServer : IDisposable
 		{
 			readonly HttpListener m_Http = new HttpListener();
 			public readonly System.Collections.Concurrent.ConcurrentQueue<string> Log = new System.Collections.Concurrent.ConcurrentQueue<string>();
 			public string[] Requests => Log.ToArray();
+			readonly string m_Dir = Path.Combine(AppContext.BaseDirectory, "Assets", "LevelsServer");
+			volatile HttpListenerContext m_Held;
 
-			public LevelsServer(string version, bool answerZip = true)
+			public LevelsServer(string version, int zip = 200)
 			{
 				var probe = new TcpListener(IPAddress.Loopback, 0);
 				probe.Start();
@@ -356,7 +377,6 @@ namespace Tests
 				m_Http.Prefixes.Add(url);
 				m_Http.Start();
 				Environment.SetEnvironmentVariable("LEVELS_URL", url);
-				string dir = Path.Combine(AppContext.BaseDirectory, "Assets", "LevelsServer");
 				new Thread(() =>
 				{
 					while (true)
@@ -366,9 +386,12 @@ namespace Tests
 						catch (Exception) { return; }
 						string path = ctx.Request.Url.AbsolutePath;
 						Log.Enqueue(path);
-						if (path == "/levels.zip" && !answerZip)
+						if (path == "/levels.zip" && zip == 0)
+						{
+							m_Held = ctx;
 							continue;
-						byte[] body = path != "/version.txt" ? File.ReadAllBytes(dir + path) : version != null ? Encoding.ASCII.GetBytes(version) : null;
+						}
+						byte[] body = path != "/version.txt" ? (zip == 404 ? null : File.ReadAllBytes(m_Dir + path)) : version != null ? Encoding.ASCII.GetBytes(version) : null;
 						if (body == null)
 							ctx.Response.StatusCode = 404;
 						else
@@ -376,6 +399,13 @@ namespace Tests
 						ctx.Response.Close();
 					}
 				}) { IsBackground = true }.Start();
+			}
+
+			public void AnswerZip()
+			{
+				byte[] body = File.ReadAllBytes(m_Dir + "/levels.zip");
+				m_Held.Response.OutputStream.Write(body, 0, body.Length);
+				m_Held.Response.Close();
 			}
 
 			public void Dispose()
