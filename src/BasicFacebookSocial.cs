@@ -194,6 +194,13 @@ public class BasicFacebookSocial : MonoBehaviour
 
     private void FillProfile(IGraphResult apiResult)
     {
+        // A failed request changes nothing: no bonus, and the saved profile stays.
+        if (!string.IsNullOrEmpty(apiResult.Error))
+        {
+            LogLog.Error("Error loading profile: " + apiResult.Error);
+            return;
+        }
+
         // The flag is saved along with the profile, so the bonus is given once per saved game
         // data.
         if (!GameData.Get().firstTimeFBBonusReceived)

@@ -92,13 +92,12 @@ public class GameLeaderboardSocial : MonoBehaviour {
 
         LogLog.Log("Storage service != null : " + (storageService != null));
 
-        // This covers both orders: a player already logged in before Start, and a login that
+        // This covers both orders: a player already logged in before Start, and every login that
         // happens later.
         if (BasicFacebookSocial.Instance.IsLoggedIn) {
             fbUserAuthenticated();
-        } else {
-            BasicFacebookSocial.Instance.OnUserLoggedIn += fbUserAuthenticated;
         }
+        BasicFacebookSocial.Instance.OnUserLoggedIn += fbUserAuthenticated;
     }
 
     /// <summary>

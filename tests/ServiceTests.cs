@@ -264,6 +264,38 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Social_NetworkDropsBeforeTheProfileRequest_NoBonusAndTheSavedProfileStays()
+		{
+			using (var game = Map())
+			{
+				GameData.Get().lastUserFbProfile = new FBUserProfile { UserName = "Saved" };
+				int lives = GameData.Get().PlayerLives.LivesCount + GameData.Get().PlayerLives.BonusLivesCount;
+				BasicFacebookSocial.Instance.Authenitcate(ok => Application.SetInternetReachable(false));
+				game.Run("wait 1");
+				Assert.True(BasicFacebookSocial.Instance.IsLoggedIn);
+				Assert.Equal("Saved", GameData.Get().lastUserFbProfile.UserName);
+				Assert.Equal(lives, GameData.Get().PlayerLives.LivesCount + GameData.Get().PlayerLives.BonusLivesCount);
+				Assert.False(GameData.Get().firstTimeFBBonusReceived);
+			}
+		}
+
+		[Fact]
+		public void Social_APlayerLoggedInBeforeTheStartIsLinked_SoIsTheirNextLogin()
+		{
+			using (var game = new Game())
+			{
+				GameData.Get().launches = 3;
+				Facebook.Unity.FB.LogInWithPublishPermissions();
+				game.Start().Run("wait 1");
+				Assert.Equal(1, Count("saved successfully"));
+				BasicFacebookSocial.Instance.Logout();
+				BasicFacebookSocial.Instance.Authenitcate();
+				game.Run("wait 1");
+				Assert.Equal(2, Count("saved successfully"));
+			}
+		}
+
+		[Fact]
 		public void Social_FewerMovesRankFirstOnTheLevelBoards_ShownAsPositiveMoves_WorldRowsNamedFromProfiles()
 		{
 			using (var game = Map())

@@ -62,12 +62,13 @@ namespace Facebook.Unity
 
 		public static void LogOut() => AccessToken.CurrentAccessToken = null;
 
-		/// <summary>Answers "/me" or "/{player id}" with the fields asked for (id, name, picture).</summary>
+		/// <summary>Answers "/me" or "/{player id}" with the fields asked for (id, name, picture); fails offline.</summary>
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
 		{
 			var result = new Result();
 			string[] parts = query.Split('?');
-			if (!IsLoggedIn) result.Error = "Not logged in";
+			if (Application.internetReachability == NetworkReachability.NotReachable) result.Error = "No internet connection";
+			else if (!IsLoggedIn) result.Error = "Not logged in";
 			else if (parts[0] != "/me" && parts[0] != "/" + s_Id) result.Error = "Unsupported query: " + query;
 			else
 			{
