@@ -13,7 +13,7 @@ public class PlatformSocial
     private int leaderBoardMode5x5 = 1, numberMap;
 
     protected string[] leaderboard = new string[1];
-    protected string[] achievements = new string[7];
+    protected string[] achievements = new string[9];
 
     private int defaultLeaderboardId;
 
@@ -66,7 +66,9 @@ public class PlatformSocial
         "ACHIEVEMENT_ID_4",
         "ACHIEVEMENT_ID_5",
         "ACHIEVEMENT_ID_6",
-        "ACHIEVEMENT_ID_7"
+        "ACHIEVEMENT_ID_7",
+        "ACHIEVEMENT_ID_8",
+        "ACHIEVEMENT_ID_9"
     };
 
     /// <summary>
@@ -256,6 +258,10 @@ public class PlatformSocial
                 return;
             }
 
+            // Otherwise the streak goes on, and this play is its last time.
+			PlayerPrefs.SetString(lastTimeKey, currentTime.ToString());
+			PlayerPrefs.Save();
+
             // With days = 9, this needs more than 777600 s. Only a successful report marks the id
             // complete, so a failed one is tried again on the next call.
             if (currentTime - startTime > days * 24 * 60 * 60)
@@ -292,7 +298,7 @@ public class PlatformSocial
 		Social.ReportProgress(achievements[8], 100, (bool r) =>
         {
             completedAchievements.Add(achievements[8]);
-            LogLog.Log("PlatformSocial: track 2048 tile = " + r);
+            LogLog.Log("PlatformSocial: track 4096 tile = " + r);
         });
     }
 }

@@ -359,6 +359,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Social_PlaysADayAndAHalfApartKeepTheStreak_TheTileAchievementsAreReported()
+		{
+			using (var game = new Game().Start())
+			{
+				var social = PlatformSocial.Instance();
+				string[] keys = { "local_player_tdst_ACHIEVEMENT_ID_5", "local_player_tdlst_ACHIEVEMENT_ID_5" };
+				social.trackFinishPlay();
+				for (int play = 0; play < 2; play++)
+				{
+					foreach (string key in keys)
+						PlayerPrefs.SetString(key, (double.Parse(PlayerPrefs.GetString(key)) - 1.5 * 86400).ToString());
+					social.trackFinishPlay();
+				}
+				double started = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds - double.Parse(PlayerPrefs.GetString(keys[0]));
+				Assert.InRange(started / 86400, 2.9, 3.1);
+
+				social.trackTile2048();
+				social.trackTile4096();
+				Assert.True(game.Logged("PlatformSocial: track 2048 tile = True"));
+				Assert.True(game.Logged("PlatformSocial: track 4096 tile = True"));
+			}
+		}
+
+		[Fact]
 		public void Notifications_EveryReminderFallsWithinTheAllowedHours_UnlimitedLivesNeedNoRefillReminder()
 		{
 			using (var game = Map())
