@@ -32,12 +32,14 @@ public class AdProxy : MonoBehaviour
 
     /// <summary>
     /// Only the first instance becomes Instance. That instance resets the per-show state, survives
-    /// scene loads and initializes the SDK; later instances return here without running Init.
+    /// scene loads and initializes the SDK; later instances destroy themselves here without running
+    /// Init.
     /// </summary>
     void Awake()
     {
         if (_instance != null)
         {
+            Destroy(this);
             return;
         }
         _instance = this;
@@ -375,7 +377,7 @@ public class AdProxy : MonoBehaviour
             gaPlace = lastCallPlace;
             lastCallPlace = null;
         }
-        rg.GameAnalytics.Instance.WatchedRewardedAd(gaPlace, false, false);
+        rg.GameAnalytics.Instance.WatchedInterstitialAd(gaPlace, false, false);
         Debug.Log("InterstitialAdLoadFailedEvent");
     }
     // Indicates that the Interstitial ad succeeded to be shown.
@@ -394,7 +396,7 @@ public class AdProxy : MonoBehaviour
             gaPlace = lastCallPlace;
             lastCallPlace = null;
         }
-        rg.GameAnalytics.Instance.WatchedRewardedAd(gaPlace, false, false);
+        rg.GameAnalytics.Instance.WatchedInterstitialAd(gaPlace, false, false);
         Debug.Log("InterstitialAdShowFailedEvent");
     }
     // Invoked when end user click on the interstitial ad
@@ -533,7 +535,7 @@ public class AdProxy : MonoBehaviour
                 gaPlace = lastCallPlace;
                 lastCallPlace = null;
             }
-            rg.GameAnalytics.Instance.WatchedRewardedAd(gaPlace, false, false);
+            rg.GameAnalytics.Instance.WatchedInterstitialAd(gaPlace, false, false);
         }
 
         isShowCoroutineStarted = false;

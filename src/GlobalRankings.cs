@@ -102,7 +102,7 @@ public class GlobalRankings : MonoBehaviour {
 
 		animateModeButtons();
 
-		StartCoroutine(checkAndFetchDataFromServer());
+		checkCoroutine = StartCoroutine(checkAndFetchDataFromServer());
 	}
 
 	public void btnShowFriends() {
@@ -113,7 +113,7 @@ public class GlobalRankings : MonoBehaviour {
 		this.lastMode = Mode.NONE;
 
 		animateModeButtons();
-		StartCoroutine(checkAndFetchDataFromServer());
+		checkCoroutine = StartCoroutine(checkAndFetchDataFromServer());
 	}
 
 
@@ -142,9 +142,10 @@ public class GlobalRankings : MonoBehaviour {
 	}
 
 	void OnDisable() {
-		// This passes a fresh iterator, not the running one, so a running fetch is not stopped by
-		// this call.
-		StopCoroutine(checkAndFetchDataFromServer());
+		// Stops the fetch started last, by its handle.
+		if (checkCoroutine != null) {
+			StopCoroutine(checkCoroutine);
+		}
 		this.pendingRequests = 0 ;
 	}
 

@@ -204,7 +204,7 @@ public class UsersRankings : MonoBehaviour {
 				LogLog.Log("Set profile icon for url:" + iconUrl);
 				if(destTex != null) {
 					t = dl.texture;
-					IconsCache.addIcon(iconUrl,dl.texture);
+					IconsCache.addIcon(iconUrl,t);
 				}
 				else {
 					LogLog.Warning("Missing destination texture for url:"+ iconUrl );
