@@ -197,7 +197,6 @@ public class BasicFacebookSocial : MonoBehaviour
         // A failed request changes nothing: no bonus, and the saved profile stays.
         if (!string.IsNullOrEmpty(apiResult.Error))
         {
-            LogLog.Error("Error loading profile: " + apiResult.Error);
             return;
         }
 
