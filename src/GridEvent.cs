@@ -91,9 +91,7 @@ public abstract class GridEvent {
         if (actionsList != null) {
             foreach (ActionWithGridEvent action in actionsList) {
                 if (action.IsActive) {
-                    int currentResult = action.DoAction();
-
-                    if (currentResult == 0) {
+                    if (action.DoAction() == ActionWithGridEvent.CANT_DO_EVENT) {
                         // дальше ничего не делаем
                         return;
                     }

@@ -60,7 +60,7 @@ public class MushroomEvent : GridEvent
         GO = UnityEngine.Object.Instantiate<GameObject>(mainPrefab, Grid.GetTilesParent());
         Map.enemies[enemyIndex].IsAlive = true;
         tk2dSprite tile = GO.GetComponent(typeof(tk2dSprite)) as tk2dSprite;
-        GO.transform.localScale = Grid.GetTilesScale() * 35f;
+        GO.transform.localScale = Grid.GetTilesScale() * SCALE_MULTIPLIER;
         var arr = new[] { GO };
 
         foreach (ActionWithGridEvent act in actionsList)
@@ -195,7 +195,7 @@ public class MushroomEvent : GridEvent
     private void MoveEnemy()
     {
         Vector3 tmpPos = Grid.GetTilesPosition(Map.enemies[enemyIndex].X, Map.enemies[enemyIndex].ReverseY);
-        tmpPos.z = -2f;
+        tmpPos.z = DEPTH;
         GO.transform.localPosition = tmpPos;
     }
 
@@ -265,7 +265,7 @@ public class MushroomEvent : GridEvent
         Map.enemies[enemyIndex].X = x;
         Map.enemies[enemyIndex].Y = y;
         Vector3 tmpPos = Grid.GetTilesPosition(Map.enemies[enemyIndex].X, Map.enemies[enemyIndex].ReverseY);
-        tmpPos.z = -2f;
+        tmpPos.z = DEPTH;
         GO.transform.DOLocalMove(tmpPos, 1f).OnComplete(()=>InputManager.Instance.EnableInput());
     }
 

@@ -53,7 +53,7 @@ public class WolfEvent : GridEvent
 
         tk2dSprite sprite = GO.GetComponent(typeof(tk2dSprite)) as tk2dSprite;
 		// Size derived from the tile scale.
-		GO.transform.localScale				= Grid.GetTilesScale() * 35f;
+		GO.transform.localScale				= Grid.GetTilesScale() * SCALE_MULTIPLIER;
 
 		GameObject[]	objects				= new GameObject[1] { GO };
 		foreach (var ev in actionsList)
