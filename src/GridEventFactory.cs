@@ -27,8 +27,7 @@ public class GridEventFactory : MonoBehaviour
             case MapLineEffectors.FrozenRoad:
                 var ffActions = new List<ActionWithGridEvent>();
                 ffActions.Add(new DestroyGridEventAction(null));
-                FrozenLineEvent frozenLineEvent = new FrozenLineEvent(effectorsPrefabs[0], ffActions, grid, map, cellIndex);
-                return frozenLineEvent;
+                return new FrozenLineEvent(effectorsPrefabs[0], ffActions, grid, map, cellIndex);
             case MapLineEffectors.Volcano:
                 var vaActions = new List<ActionWithGridEvent>();
                 // effectsWithEventPrefabs[0] is the shared frozen effect for every event below, so
@@ -36,20 +35,17 @@ public class GridEventFactory : MonoBehaviour
                 // spider.
                 vaActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
                 // The volcano gets no destroy action, unlike the meteorite and spider.
-                VolcanoEvent volcanoEvent = new VolcanoEvent(effectorsPrefabs[1], effectsWithEventPrefabs[1], vaActions, grid, map, cellIndex);
-                return volcanoEvent;
+                return new VolcanoEvent(effectorsPrefabs[1], effectsWithEventPrefabs[1], vaActions, grid, map, cellIndex);
             case MapLineEffectors.Meteorite:
                 var meActions = new List<ActionWithGridEvent>();
                 meActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
                 meActions.Add(new DestroyGridEventAction(null));
-                MeteoriteEvent meteoriteEvent = new MeteoriteEvent(effectorsPrefabs[2], effectsWithEventPrefabs[2], meActions, grid, map, cellIndex);
-                return meteoriteEvent;
+                return new MeteoriteEvent(effectorsPrefabs[2], effectsWithEventPrefabs[2], meActions, grid, map, cellIndex);
             case MapLineEffectors.Spider:
                 var spActions = new List<ActionWithGridEvent>();
                 spActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
                 spActions.Add(new DestroyGridEventAction(null));
-                SpiderEvent spiderEvent = new SpiderEvent(effectorsPrefabs[3], effectsWithEventPrefabs[3], spActions, grid, map, cellIndex);
-                return spiderEvent;
+                return new SpiderEvent(effectorsPrefabs[3], effectsWithEventPrefabs[3], spActions, grid, map, cellIndex);
             default:
                 return null;
         }

@@ -59,7 +59,6 @@ public class MushroomEvent : GridEvent
     {
         GO = UnityEngine.Object.Instantiate<GameObject>(mainPrefab, Grid.GetTilesParent());
         Map.enemies[enemyIndex].IsAlive = true;
-        tk2dSprite tile = GO.GetComponent(typeof(tk2dSprite)) as tk2dSprite;
         GO.transform.localScale = Grid.GetTilesScale() * SCALE_MULTIPLIER;
         var arr = new[] { GO };
 

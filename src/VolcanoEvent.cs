@@ -215,7 +215,6 @@ public class VolcanoEvent : GridEvent
             // effect move.
             GlobalActions.Instance.InvokeWithDelay(()=>
             {
-                int _i = revI;
 				int dir = (generator.Next(0,2)==0)? -1:1;
                 // A row shifts only if the column cell holds a tile or an enemy; the direction is
                 // a random choice of -1 or 1.
@@ -319,8 +318,7 @@ public class VolcanoEvent : GridEvent
 
     public override GameGrid.Point GetCoords()
     {
-        var result = new GameGrid.Point(X, Y);
-        return result;
+        return new GameGrid.Point(X, Y);
     }
 
     public override void UndoLastAction() {}

@@ -51,7 +51,6 @@ public class WolfEvent : GridEvent
 		GO								= GameObject.Instantiate(mainPrefab, Grid.GetTilesParent());
 		Map.enemies[enemyIndex].IsAlive = true;
 
-        tk2dSprite sprite = GO.GetComponent(typeof(tk2dSprite)) as tk2dSprite;
 		// Size derived from the tile scale.
 		GO.transform.localScale				= Grid.GetTilesScale() * SCALE_MULTIPLIER;
 
@@ -69,8 +68,7 @@ public class WolfEvent : GridEvent
 		shown = ! shown;
 		if (shown)
 		{
-			bool result = ChooseNewPosition();
-			if (result)
+			if (ChooseNewPosition())
 			{
 				MoveEnemy();
 				PlayAnimation();
@@ -284,8 +282,7 @@ public class WolfEvent : GridEvent
 
 	public override GameGrid.Point GetCoords()
 	{
-		var result					= new GameGrid.Point(Map.enemies[enemyIndex].X, Map.enemies[enemyIndex].Y);
-		return result;
+		return new GameGrid.Point(Map.enemies[enemyIndex].X, Map.enemies[enemyIndex].Y);
 	}
 
 	public override void UndoLastAction() {}
