@@ -146,11 +146,11 @@ public class MushroomEvent : GridEvent
         {
             x = generator.Next(Map.width);
             y = generator.Next(Map.height);
-            bool thisEnemyPositionFree = x == Map.enemies[enemyIndex].X && y == Map.enemies[enemyIndex].Y;
+            bool isOwnCell = x == Map.enemies[enemyIndex].X && y == Map.enemies[enemyIndex].Y;
             // Enemy Y and grid rows run in opposite directions, so Map.height - y - 1 gives the
             // grid row. The mushroom's current cell is excluded.
             positionFound = Grid.AreCurrentAndInitialTilesEmpty(x, Map.height - y - 1) && !Grid.IsTileHasEnemy(x, y) 
-                                                                                           && !thisEnemyPositionFree;
+                                                                                           && !isOwnCell;
             if (positionFound)
             {
                 break;
@@ -163,9 +163,9 @@ public class MushroomEvent : GridEvent
                 {
                     for(int j = 0;  j < Map.width; j++)
                     {
-                        thisEnemyPositionFree = j == Map.enemies[enemyIndex].X && i == Map.enemies[enemyIndex].Y; 
+                        isOwnCell = j == Map.enemies[enemyIndex].X && i == Map.enemies[enemyIndex].Y; 
                     positionFound =  Grid.AreCurrentAndInitialTilesEmpty(j, Map.height - i - 1) && 
-                        !Grid.IsTileHasEnemy(j, i) && !thisEnemyPositionFree;
+                        !Grid.IsTileHasEnemy(j, i) && !isOwnCell;
                         if (positionFound)
                         {
                             x = j;

@@ -102,11 +102,11 @@ public class WolfEvent : GridEvent
 			x = generator.Next(Map.width);
 			y = generator.Next(Map.height);
 
-			bool isDoesntContainsInitialEvent = (x != Map.enemies[enemyIndex].X || y != Map.enemies[enemyIndex].Y);
+			bool isOtherCell = (x != Map.enemies[enemyIndex].X || y != Map.enemies[enemyIndex].Y);
 			// Tile rows are reversed relative to enemy Y: height 8 and y = 2 checks tile row 5.
 			result =	Grid.AreCurrentAndInitialTilesEmpty(x, Map.height - y - 1) &&
 						!Grid.IsTileHasEnemy(x, y) &&
-						isDoesntContainsInitialEvent;
+						isOtherCell;
 			if (result)
 			{
 				break;
@@ -119,10 +119,10 @@ public class WolfEvent : GridEvent
 				{
 					for (int j = 0; j < Map.width; j++)
 					{
-						isDoesntContainsInitialEvent = (j != Map.enemies[enemyIndex].X || i != Map.enemies[enemyIndex].Y);
+						isOtherCell = (j != Map.enemies[enemyIndex].X || i != Map.enemies[enemyIndex].Y);
 						result =	Grid.AreCurrentAndInitialTilesEmpty(j, Map.height - i - 1) &&
 									!Grid.IsTileHasEnemy(j, i) &&
-									isDoesntContainsInitialEvent;
+									isOtherCell;
 						if (result)
 						{
 							x = j;
