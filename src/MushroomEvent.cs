@@ -200,27 +200,27 @@ public class MushroomEvent : GridEvent
 
     public override void ApplyState(GridEvent source)
     {
-        MushroomEvent source1 = (MushroomEvent)source;
-        actionsList = source1.actionsList;
-        CurrentCountDown = source1.CurrentCountDown;
-        Destroyed = source1.Destroyed;
-        enemyIndex = source1.enemyIndex;
-        generator = source1.generator;
-        Grid = source1.Grid;
-        hiddenCd = source1.hiddenCd;
-        IsCyclicEvent = source1.IsCyclicEvent;
-        Map = source1.Map;
-        StartCountDown = source1.StartCountDown;
-        Id = source1.Id;
-        lastChangedColor = source1.lastChangedColor;
-        lastChangedPosition = source1.lastChangedPosition;
+        MushroomEvent other = (MushroomEvent)source;
+        actionsList = other.actionsList;
+        CurrentCountDown = other.CurrentCountDown;
+        Destroyed = other.Destroyed;
+        enemyIndex = other.enemyIndex;
+        generator = other.generator;
+        Grid = other.Grid;
+        hiddenCd = other.hiddenCd;
+        IsCyclicEvent = other.IsCyclicEvent;
+        Map = other.Map;
+        StartCountDown = other.StartCountDown;
+        Id = other.Id;
+        lastChangedColor = other.lastChangedColor;
+        lastChangedPosition = other.lastChangedPosition;
         // Snapshot the source first if it has none, so the enemy entry is taken from a snapshot.
         // This event then keeps its own snapshot.
-        if(source1.savedEnemyState == null)
+        if(other.savedEnemyState == null)
         {
-            source1.SaveEnemy();
+            other.SaveEnemy();
         }
-        Map.enemies[enemyIndex] = source1.savedEnemyState;
+        Map.enemies[enemyIndex] = other.savedEnemyState;
         SaveEnemy();
     }
 

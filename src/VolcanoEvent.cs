@@ -257,33 +257,33 @@ public class VolcanoEvent : GridEvent
     /// </summary>
     public override void ApplyState(GridEvent source)
     {
-        VolcanoEvent ver				= (VolcanoEvent)source;
+        VolcanoEvent other				= (VolcanoEvent)source;
 
-        actionsList						= ver.actionsList;
+        actionsList						= other.actionsList;
 
-        cellIndex						= ver.cellIndex;
-        CurrentCountDown				= ver.CurrentCountDown;
-        mainPrefab						= ver.mainPrefab;
-        effectPrefab					= ver.effectPrefab;
-        Destroyed						= ver.Destroyed;
-        Grid							= ver.Grid;
-        IsCyclicEvent					= ver.IsCyclicEvent;
-        Map								= ver.Map;
-        StartCountDown					= ver.StartCountDown;
-        Id								= ver.Id;
+        cellIndex						= other.cellIndex;
+        CurrentCountDown				= other.CurrentCountDown;
+        mainPrefab						= other.mainPrefab;
+        effectPrefab					= other.effectPrefab;
+        Destroyed						= other.Destroyed;
+        Grid							= other.Grid;
+        IsCyclicEvent					= other.IsCyclicEvent;
+        Map								= other.Map;
+        StartCountDown					= other.StartCountDown;
+        Id								= other.Id;
 
-        iterationsStart					= ver.iterationsStart;
-        iterationsStep					= ver.iterationsStep;
-        eventCountDown					= ver.eventCountDown;
+        iterationsStart					= other.iterationsStart;
+        iterationsStep					= other.iterationsStep;
+        eventCountDown					= other.eventCountDown;
 
-        currentStepScale				= ver.currentStepScale;
-        stepScaleDelta					= ver.stepScaleDelta;
-        effectStartPos					= ver.effectStartPos;
-        isEffectForDestroy				= ver.isEffectForDestroy;
+        currentStepScale				= other.currentStepScale;
+        stepScaleDelta					= other.stepScaleDelta;
+        effectStartPos					= other.effectStartPos;
+        isEffectForDestroy				= other.isEffectForDestroy;
 
         // Sharing the generator means the copy and the source continue one and the same random
         // sequence.
-        generator						= ver.generator;
+        generator						= other.generator;
     }
 
     protected override GridEvent GetEmptyEvent()

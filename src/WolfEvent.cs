@@ -166,25 +166,25 @@ public class WolfEvent : GridEvent
 
     public override void ApplyState(GridEvent source)
 	{
-		WolfEvent hew					= (WolfEvent)source;
+		WolfEvent other					= (WolfEvent)source;
 
-		actionsList						= hew.actionsList;
-		CurrentCountDown				= hew.CurrentCountDown;
-		Destroyed						= hew.Destroyed;
-		enemyIndex						= hew.enemyIndex;
-		generator						= hew.generator;
-		Grid							= hew.Grid;
-		IsCyclicEvent					= hew.IsCyclicEvent;
-		Map								= hew.Map;
-		StartCountDown					= hew.StartCountDown;
-		Id								= hew.Id;
+		actionsList						= other.actionsList;
+		CurrentCountDown				= other.CurrentCountDown;
+		Destroyed						= other.Destroyed;
+		enemyIndex						= other.enemyIndex;
+		generator						= other.generator;
+		Grid							= other.Grid;
+		IsCyclicEvent					= other.IsCyclicEvent;
+		Map								= other.Map;
+		StartCountDown					= other.StartCountDown;
+		Id								= other.Id;
 
 		// The first undo copy snapshots both events; later copies restore the saved enemy and move
 		// the row and column blocks with it.
-		if (hew.savedEnemyState == null)
+		if (other.savedEnemyState == null)
 		{
-			hew.SaveEnemy();
-			shown						= hew.shown;
+			other.SaveEnemy();
+			shown						= other.shown;
 			SaveEnemy();
 		}
 		else
@@ -194,10 +194,10 @@ public class WolfEvent : GridEvent
                 Grid.blockLst.SetRowBlockedStatus(Map.enemies[enemyIndex].ReverseY, false);
                 Grid.blockLst.SetColBlockedStatus(Map.enemies[enemyIndex].X, false);
             }
-			shown					= hew.shown;
+			shown					= other.shown;
 			// The stored snapshot object itself goes into the map; SaveEnemy then builds a fresh
 			// copy.
-			Map.enemies[enemyIndex]	= hew.savedEnemyState;
+			Map.enemies[enemyIndex]	= other.savedEnemyState;
 			SaveEnemy();
 			if (shown == true)
 			{
