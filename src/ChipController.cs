@@ -283,7 +283,7 @@ public class ChipController : MonoBehaviour
 	public static ChipController Create( Vector2 pos, GameObject parent, int id = 0, List<Color> aPal = null )
 	{
 		GameObject 			prefab 	= Resources.Load( "DefaultChip" ) as GameObject;
-		GameObject 			go 	  	= GameObject.Instantiate( prefab ) as GameObject;
+		GameObject 			go 	  	= GameObject.Instantiate( prefab );
 		ChipController 		chip  	= go.GetComponent(typeof(ChipController)) as ChipController;
 
         chip.transform.SetParent( parent.transform );

@@ -40,7 +40,7 @@ using System.Collections.Generic;
 		{
 			get
 			{ 
-				return GetXmlPlette( palette );
+				return GetXmlPalette( palette );
 			}
 			set
 			{ 
@@ -117,7 +117,7 @@ using System.Collections.Generic;
 			return 1;
 		}
 
-		private static List<Color32> GetXmlPlette( List<Color> src )
+		private static List<Color32> GetXmlPalette( List<Color> src )
 		{
 			List<Color32> res = null;
 
