@@ -60,63 +60,63 @@ public class GridEventFactory : MonoBehaviour
         switch (map.enemies[enemyIndex].type)
         {
             case EnemyType.Fish:
-                var active1Actions = new List<ActionWithGridEvent>();
-                active1Actions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
-                active1Actions.Add(new DestroyGridEventAction(null));
-                return new FishEvent(enemiesPrefabs[0], active1Actions, grid, map, enemyIndex);
+                var fishActions = new List<ActionWithGridEvent>();
+                fishActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
+                fishActions.Add(new DestroyGridEventAction(null));
+                return new FishEvent(enemiesPrefabs[0], fishActions, grid, map, enemyIndex);
             case EnemyType.Jellyfish:
-                var active2Actions = new List<ActionWithGridEvent>();
-                active2Actions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
-                active2Actions.Add(new DestroyGridEventAction(null));
-                return new JellyfishEvent(enemiesPrefabs[1], active2Actions, grid, map, enemyIndex);
+                var jellyfishActions = new List<ActionWithGridEvent>();
+                jellyfishActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
+                jellyfishActions.Add(new DestroyGridEventAction(null));
+                return new JellyfishEvent(enemiesPrefabs[1], jellyfishActions, grid, map, enemyIndex);
             case EnemyType.Whale:
-                var active3Actions = new List<ActionWithGridEvent>();
+                var whaleActions = new List<ActionWithGridEvent>();
                 // Whale, mushroom, star, UFO, seahorse and bat put the destroy action before the
                 // frozen action, which is the reverse of fish and jellyfish, so the list order
                 // differs between enemies.
-                active3Actions.Add(new DestroyGridEventAction(null));
-                active3Actions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
+                whaleActions.Add(new DestroyGridEventAction(null));
+                whaleActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
                 // The whale is the only enemy that takes an extra effect, from
                 // effectsWithEventPrefabs[4].
-                return new WhaleEvent(enemiesPrefabs[2], effectsWithEventPrefabs[4], active3Actions, grid, map, enemyIndex);
+                return new WhaleEvent(enemiesPrefabs[2], effectsWithEventPrefabs[4], whaleActions, grid, map, enemyIndex);
             case EnemyType.Wolf:
-                var active4Actions = new List<ActionWithGridEvent>();
+                var wolfActions = new List<ActionWithGridEvent>();
                 // Wolf, fox and raccoon get only a destroy action and never use the frozen effect.
-                active4Actions.Add(new DestroyGridEventAction(null));
-                return new WolfEvent(enemiesPrefabs[3], active4Actions, grid, map, enemyIndex);
+                wolfActions.Add(new DestroyGridEventAction(null));
+                return new WolfEvent(enemiesPrefabs[3], wolfActions, grid, map, enemyIndex);
             case EnemyType.Fox:
-                var active5Actions = new List<ActionWithGridEvent>();
-                active5Actions.Add(new DestroyGridEventAction(null));
-                return new FoxEvent(enemiesPrefabs[4], active5Actions, grid, map, enemyIndex);
+                var foxActions = new List<ActionWithGridEvent>();
+                foxActions.Add(new DestroyGridEventAction(null));
+                return new FoxEvent(enemiesPrefabs[4], foxActions, grid, map, enemyIndex);
             case EnemyType.Mushroom:
-                var active6Actions = new List<ActionWithGridEvent>();
-                active6Actions.Add(new DestroyGridEventAction(null));
-                active6Actions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
-                return new MushroomEvent(enemiesPrefabs[5], active6Actions, grid, map, enemyIndex);
+                var mushroomActions = new List<ActionWithGridEvent>();
+                mushroomActions.Add(new DestroyGridEventAction(null));
+                mushroomActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
+                return new MushroomEvent(enemiesPrefabs[5], mushroomActions, grid, map, enemyIndex);
             case EnemyType.Star:
-                var active7Actions = new List<ActionWithGridEvent>();
-                active7Actions.Add(new DestroyGridEventAction(null));
-                active7Actions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
-                return new StarEvent(enemiesPrefabs[6], active7Actions, grid, map, enemyIndex);
+                var starActions = new List<ActionWithGridEvent>();
+                starActions.Add(new DestroyGridEventAction(null));
+                starActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
+                return new StarEvent(enemiesPrefabs[6], starActions, grid, map, enemyIndex);
             case EnemyType.UFO:
-                var active8Actions = new List<ActionWithGridEvent>();
-                active8Actions.Add(new DestroyGridEventAction(null));
-                active8Actions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
-                return new UFOEvent(enemiesPrefabs[7], active8Actions, grid, map, enemyIndex);
+                var ufoActions = new List<ActionWithGridEvent>();
+                ufoActions.Add(new DestroyGridEventAction(null));
+                ufoActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
+                return new UFOEvent(enemiesPrefabs[7], ufoActions, grid, map, enemyIndex);
             case EnemyType.SeaHorse:
-                var active9Actions = new List<ActionWithGridEvent>();
-                active9Actions.Add(new DestroyGridEventAction(null));
-                active9Actions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
-                return new SeaHorseEvent(enemiesPrefabs[8], active9Actions, grid, map, enemyIndex);
+                var seaHorseActions = new List<ActionWithGridEvent>();
+                seaHorseActions.Add(new DestroyGridEventAction(null));
+                seaHorseActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
+                return new SeaHorseEvent(enemiesPrefabs[8], seaHorseActions, grid, map, enemyIndex);
             case EnemyType.Raccoon:
-                var active10Actions = new List<ActionWithGridEvent>();
-                active10Actions.Add(new DestroyGridEventAction(null));
-                return new RaccoonEvent(enemiesPrefabs[9], active10Actions, grid, map, enemyIndex);
+                var raccoonActions = new List<ActionWithGridEvent>();
+                raccoonActions.Add(new DestroyGridEventAction(null));
+                return new RaccoonEvent(enemiesPrefabs[9], raccoonActions, grid, map, enemyIndex);
             case EnemyType.Bat:
-                var active11Actions = new List<ActionWithGridEvent>();
-                active11Actions.Add(new DestroyGridEventAction(null));
-                active11Actions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
-                return new BatEvent(enemiesPrefabs[10], active11Actions, grid, map, enemyIndex);
+                var batActions = new List<ActionWithGridEvent>();
+                batActions.Add(new DestroyGridEventAction(null));
+                batActions.Add(new FrozenEventAction(effectsWithEventPrefabs[0]));
+                return new BatEvent(enemiesPrefabs[10], batActions, grid, map, enemyIndex);
         }
         return null;
     }
