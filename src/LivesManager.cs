@@ -31,8 +31,8 @@ public class LivesManager
 
     public LivesManager()
     {
-        m_MaxLivesCount = 5;
-        m_MaxBonusLivesCount = 3;
+        m_MaxLivesCount = Constants.kMaximumConstantLivesCount;
+        m_MaxBonusLivesCount = Constants.kMaximumConstantBonusLivesCount;
         m_TempLivesCount = 0;
         m_LivesCount = MaxLivesCount;
         m_BonusLivesCount = 0;
@@ -78,9 +78,9 @@ public class LivesManager
 
     [JsonIgnore] public bool HasMaxLives{ get { return m_LivesCount >= m_MaxLivesCount; } }
 
-    public bool CanGetFreeLifeMethod(TimeSpan timePast)
+    public bool CanGetFreeLifeMethod(TimeSpan timeLeft)
     {
-        if(timePast.TotalMinutes < 0) {return true;}
+        if(timeLeft.TotalMinutes < 0) {return true;}
         else {return false;}
     }
 
