@@ -964,7 +964,7 @@ public class GameManager : MonoBehaviour
 
 		public void GiveExtraMoves()
 		{
-				int extraMoves = 5;
+				int extraMoves = Constants.kExtraMovesCount;
 				if (extraMoves == 0)
 						return;
 
