@@ -23,9 +23,9 @@ public class InputManager : MonoBehaviour
     /// Number of DisableInput calls that EnableInput has not yet released. It never goes below
     /// zero.
     /// </summary>
-    private int m_IsInputBlocked;
+    private int m_InputBlockCount;
 
-    private int m_IsGameGridBlocked;
+    private int m_GameGridBlockCount;
 
     /// <summary>
     /// Number of move blocks made through InformToReleaseGameMoves that ReleaseGameMoves can still
@@ -60,8 +60,8 @@ public class InputManager : MonoBehaviour
         Instance = this;
         m_DisabledButtons = new List<Button>();
         m_DisabledPPButtons = new List<PPButton>();
-        m_IsInputBlocked = 0;
-        m_IsGameGridBlocked = 0;
+        m_InputBlockCount = 0;
+        m_GameGridBlockCount = 0;
         m_ReleaseGameMovesCount = 0;
         // Turns off multi-touch so that only one touch reaches the buttons and the board.
         Input.multiTouchEnabled = false;
@@ -72,9 +72,9 @@ public class InputManager : MonoBehaviour
 
     public bool IsGameMovesShouldBeReleased => m_ReleaseGameMovesCount > 0;
 
-    public bool IsInputBlocked => m_IsInputBlocked > 0;
+    public bool IsInputBlocked => m_InputBlockCount > 0;
 
-    public bool IsGameGridBlocked => m_IsGameGridBlocked > 0;
+    public bool IsGameGridBlocked => m_GameGridBlockCount > 0;
 
     /// <summary>
     /// Callback from script update.
@@ -135,7 +135,7 @@ public class InputManager : MonoBehaviour
     {
         // Each call also adds a game-grid block through DisableGameMoves. EnableInput releases
         // both.
-        m_IsInputBlocked++;
+        m_InputBlockCount++;
         AllButtons.ForEach(b => { b.interactable = false;});
         AllPPButtons.ForEach(b => { b.Interactable = false; });
         m_boosters.ForEach(b => { b.ResolveEnabledStatus(true); });
@@ -150,9 +150,9 @@ public class InputManager : MonoBehaviour
     {
         // EnableInput calls that outnumber DisableInput calls are ignored. For example, after two
         // disables and one enable, the count is 1 and buttons stay off.
-        m_IsInputBlocked -= IsInputBlocked ? 1 : 0;
+        m_InputBlockCount -= IsInputBlocked ? 1 : 0;
         EnableGameMoves();
-        Debug.LogFormat("Input attempts left to be enabled: {0}", m_IsInputBlocked);
+        Debug.LogFormat("Input attempts left to be enabled: {0}", m_InputBlockCount);
 
         if (!IsInputBlocked)
         {
@@ -305,9 +305,9 @@ public class InputManager : MonoBehaviour
             GameGrid.Instance.DisabledControl = true;
             // The counter rises only while a grid exists, but EnableGameMoves always lowers it,
             // stopping at zero.
-            m_IsGameGridBlocked++;
+            m_GameGridBlockCount++;
         }
-        Debug.LogWarningFormat("GameGrid Blocked {0}", m_IsGameGridBlocked);
+        Debug.LogWarningFormat("GameGrid Blocked {0}", m_GameGridBlockCount);
     }
 
     /// <summary>
@@ -315,8 +315,8 @@ public class InputManager : MonoBehaviour
     /// </summary>
     public void EnableGameMoves()
     {
-        m_IsGameGridBlocked -= IsGameGridBlocked ? 1 : 0;
-        Debug.LogWarningFormat("GameGrid Blocked {0}", m_IsGameGridBlocked);
+        m_GameGridBlockCount -= IsGameGridBlocked ? 1 : 0;
+        Debug.LogWarningFormat("GameGrid Blocked {0}", m_GameGridBlockCount);
         if (GameGrid.Instance == null)
             return;
 
