@@ -70,8 +70,7 @@ public class MapManager : MonoBehaviour {
 
 	private float timeC;
 	void Update () {
-		float height = canv.pixelRect.height;
-		float pixHeight = height;
+		float pixHeight = canv.pixelRect.height;
 		float yOffset = 0f;
 		float proc = 10f;
 		// When the canvas scale factor differs from its transform scale, the screen height is
@@ -86,8 +85,8 @@ public class MapManager : MonoBehaviour {
 		if(upBlockRectTr == null){
 			return;
 		}
-		float leftScreenEdgeUp = (upBlockRectTr.position.y * -1 + pixHeight - yOffset) / (float)canv.transform.localScale.x;
-		float leftScreenEdgeDown = (downBlockRectTr.position.y * -1 - yOffset ) / (float)canv.transform.localScale.x;
+		float leftScreenEdgeUp = (upBlockRectTr.position.y * -1 + pixHeight - yOffset) / canv.transform.localScale.x;
+		float leftScreenEdgeDown = (downBlockRectTr.position.y * -1 - yOffset ) / canv.transform.localScale.x;
 		if(leftScreenEdgeUp > upBlockRectTr.rect.height - proc){
 			// Stops at the last prefab. Each swap keeps the window at the same block count.
 			if(blocksOnMap[blocksOnMap.Count - 1].blockIndex < mapBlockPrefabs.Count - 1){
@@ -123,7 +122,7 @@ public class MapManager : MonoBehaviour {
 	void LoadNextUpBlock(){
 		int lastBlockInd = blocksOnMap[blocksOnMap.Count - 1].blockIndex;
 		GameObject prefab = mapBlockPrefabs[lastBlockInd + 1];
-		GameObject go = (GameObject)Instantiate(prefab);
+		GameObject go = Instantiate(prefab);
 		blocksOnMap.Add(go.GetComponent<MapBlock>());
 
 		RectTransform rectTr = blocksOnMap[blocksOnMap.Count - 1].GetRectTransform();
@@ -159,7 +158,7 @@ public class MapManager : MonoBehaviour {
 			return;
 		}
 		GameObject prefab = mapBlockPrefabs[lastBlockInd - 1];
-		GameObject go = (GameObject)Instantiate(prefab);
+		GameObject go = Instantiate(prefab);
 		blocksOnMap.Insert(0, go.GetComponent<MapBlock>());
 
 		RectTransform rectTr = blocksOnMap[0].GetRectTransform();
@@ -344,7 +343,7 @@ public class MapManager : MonoBehaviour {
 		float prevBlockPosY = 0f;
 		for(int i = startBlockId; i < startBlockId + 2; i++){
 			GameObject prefab = mapBlockPrefabs[i];
-			GameObject go = (GameObject)Instantiate(prefab);
+			GameObject go = Instantiate(prefab);
 			blocksOnMap.Add(go.GetComponent<MapBlock>());
 
 			RectTransform rectTr = blocksOnMap[blocksOnMap.Count - 1].GetRectTransform();
