@@ -72,28 +72,28 @@ public class MapManager : MonoBehaviour {
 	void Update () {
 		float pixHeight = canv.pixelRect.height;
 		float yOffset = 0f;
-		float proc = 10f;
+		float edgeMargin = 10f;
 		// When the canvas scale factor differs from its transform scale, the screen height is
 		// converted and the edge threshold widened. For example, scaleFactor 2 with localScale 1
-		// gives kof 2: half the pixel height is used, and proc becomes 20.
+		// gives scaleRatio 2: half the pixel height is used, and edgeMargin becomes 20.
 		if(canv.scaleFactor != canv.transform.localScale.x){
-			float kof = canv.scaleFactor / canv.transform.localScale.x;
-			pixHeight /= kof;
+			float scaleRatio = canv.scaleFactor / canv.transform.localScale.x;
+			pixHeight /= scaleRatio;
 			yOffset = 0.5f * pixHeight;
-			proc *= kof;
+			edgeMargin *= scaleRatio;
 		}
 		if(upBlockRectTr == null){
 			return;
 		}
 		float leftScreenEdgeUp = (upBlockRectTr.position.y * -1 + pixHeight - yOffset) / canv.transform.localScale.x;
 		float leftScreenEdgeDown = (downBlockRectTr.position.y * -1 - yOffset ) / canv.transform.localScale.x;
-		if(leftScreenEdgeUp > upBlockRectTr.rect.height - proc){
+		if(leftScreenEdgeUp > upBlockRectTr.rect.height - edgeMargin){
 			// Stops at the last prefab. Each swap keeps the window at the same block count.
 			if(blocksOnMap[blocksOnMap.Count - 1].blockIndex < mapBlockPrefabs.Count - 1){
 				LoadNextUpBlock();
 				DeleteDownBlock();
 			}
-		}else if(leftScreenEdgeDown < proc){
+		}else if(leftScreenEdgeDown < edgeMargin){
 			if(blocksOnMap[0].blockIndex > 0){
 				if (LoadingBarView.Instance == null)
 					LoadingBarView.CreateBar(loadingPref, BarAlignment.Bottom, true, 7.0f);
@@ -296,10 +296,10 @@ public class MapManager : MonoBehaviour {
 		// Puts the button a third of the canvas height above the viewport bottom, normalised over
 		// the scrollable range. For example, button 200 plus block 1800, minus 1200/3, gives 1600.
 		// Dividing by 4000 - 1200 gives about 0.57.
-		float proc = (btn.GetComponent<RectTransform>().localPosition.y + mb.GetRectTransform().localPosition.y - 
+		float normalizedPos = (btn.GetComponent<RectTransform>().localPosition.y + mb.GetRectTransform().localPosition.y - 
 			canv.GetComponent<RectTransform>().sizeDelta.y / 3f)/
 			(mapRoot.rect.height - canv.GetComponent<RectTransform>().sizeDelta.y);
-		scrollRect.verticalNormalizedPosition = Mathf.Clamp01(proc);
+		scrollRect.verticalNormalizedPosition = Mathf.Clamp01(normalizedPos);
 	}
 
 	/// <summary>
