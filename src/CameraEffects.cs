@@ -36,7 +36,7 @@ public class CameraEffects : MonoBehaviour
     
     public void disableBlurSmooth(float time)
     {
-        bool res = GetComponent<Animation>().Play( simplifedBlur ? simpleFadeOutAnim : blurFadeOutAnim );
+        GetComponent<Animation>().Play( simplifedBlur ? simpleFadeOutAnim : blurFadeOutAnim );
     }
 
     /// <summary>
