@@ -146,7 +146,6 @@ public class AdProxy : MonoBehaviour
 
     private void RewardedVideoAvailabilityChangedEvent(bool available)
     {
-        bool rewardedVideoAvailability = available;
     }
 
     private void RewardedVideoAdStartedEvent()
