@@ -31,9 +31,8 @@ public class AdJustProxy : AbstractAnalyticProxy
     {
         base.Init();
         GameObject adjustObj = GameObject.Find("Adjust");
-        Adjust adjustsOpbj = adjustObj.GetComponent<Adjust>();
-        GameObject.DontDestroyOnLoad(adjustsOpbj);
-        AdjustConfig adjustConfig = null;
+        Adjust adjustComponent = adjustObj.GetComponent<Adjust>();
+        GameObject.DontDestroyOnLoad(adjustComponent);
 
         Debug.Log("Starting Adjust in normal mode");
         string appToken = "ADJUST_APP_TOKEN";

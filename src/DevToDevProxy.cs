@@ -27,15 +27,15 @@ public class DevToDevProxy : AbstractAnalyticProxy
         lep.SetSource(levelName);
         Dictionary<string, int> earned = new Dictionary<string, int>() { { "Moves", GameData.Get().GetCurrentMap(true).MovesLimit } };
         lep.SetEarned(earned);
-        Dictionary<string, int> spnt = new Dictionary<string, int>() {
+        Dictionary<string, int> spent = new Dictionary<string, int>() {
                  { "SpentMoves", GameGrid.Instance.MovesSinceStart }, { "WatchedAds", adsWatched} };
         foreach (KeyValuePair<EBoosterType, int> pair in spentBoosters)
         {
             // Booster names become keys next to "SpentMoves" and "WatchedAds". A booster named
             // like either would make Add throw ArgumentException.
-            spnt.Add(pair.Key.ToString(), pair.Value);
+            spent.Add(pair.Key.ToString(), pair.Value);
         }
-        lep.SetSpent(spnt);
+        lep.SetSpent(spent);
         lep.SetSuccessfulCompletion(won);
         Analytics.EndProgressionEvent(levelName, lep);
         spentBoosters.Clear();
@@ -102,8 +102,7 @@ public class DevToDevProxy : AbstractAnalyticProxy
     private string GetCurrentLevelName()
     {
         GameMap map = GameData.Get().GetCurrentMap(false);
-        string levelPrefix = string.Format("Level {0} {1}x{2}", (GameData.CurrentLevelId + 1).ToString(), map.height, map.width);
-        return levelPrefix;
+        return string.Format("Level {0} {1}x{2}", (GameData.CurrentLevelId + 1).ToString(), map.height, map.width);
     }
 
     public override void StartSession()
