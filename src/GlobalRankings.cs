@@ -75,18 +75,18 @@ public class GlobalRankings : MonoBehaviour {
 			// A negative stored score shows as its absolute value; the cast drops any fraction
 			// first, e.g. -12.7 shows as 12.
 			int val = Mathf.Abs((int)score.GetValue());
-			string usname = "Anonymous" ;
-			string piktureUrl = null;
+			string userName = "Anonymous" ;
+			string pictureUrl = null;
 			// maybe the score has no associated fb profile, so must check for null
 			if(score.facebookProfile != null) {
-				usname = score.facebookProfile.name;
-				piktureUrl = score.facebookProfile.picture ;
+				userName = score.facebookProfile.name;
+				pictureUrl = score.facebookProfile.picture ;
 				// Names longer than 50 characters are cut to their first 50.
-				if(usname.Length > 50) {
-					usname = usname.Substring(0,50);
+				if(userName.Length > 50) {
+					userName = userName.Substring(0,50);
 				}
 			}
-			createUserItem(usname ,string.Format("{0}", score.GetRank()), val , piktureUrl);
+			createUserItem(userName ,string.Format("{0}", score.GetRank()), val , pictureUrl);
 		}
 	}
 
@@ -241,7 +241,7 @@ public class GlobalRankings : MonoBehaviour {
 
 	private void createUserItem(string userName, string userRank,int scoreVal, string pictureUrl) {
 
-		GameObject obj = (GameObject)Instantiate(userItemPrefab) ;
+		GameObject obj = Instantiate(userItemPrefab) ;
 		// The row keeps its prefab transform values until they are reset just below.
 		obj.GetComponent<RectTransform>().SetParent(root_list);
 
@@ -253,9 +253,9 @@ public class GlobalRankings : MonoBehaviour {
 
 		// The prefab must have children named rank, name and score with a Text each, and ico with
 		// a RawImage.
-		Text scoreRank = (Text)obj.transform.Find("rank").GetComponent(typeof(Text)) as Text;
-		Text scoreName = (Text)obj.transform.Find("name").GetComponent(typeof(Text)) as Text;
-		Text scoreValue = (Text)obj.transform.Find("score").GetComponent(typeof(Text)) as Text;
+		Text scoreRank = obj.transform.Find("rank").GetComponent(typeof(Text)) as Text;
+		Text scoreName = obj.transform.Find("name").GetComponent(typeof(Text)) as Text;
+		Text scoreValue = obj.transform.Find("score").GetComponent(typeof(Text)) as Text;
 
 		RawImage profileIco = obj.transform.Find("ico").GetComponent(typeof(RawImage)) as RawImage ;
 

@@ -60,14 +60,14 @@ public class UsersRankings : MonoBehaviour {
 			// A negative stored score shows as its absolute value; the cast drops any fraction
 			// first.
 			int val = Mathf.Abs((int)score.GetValue());
-			string usname = "Anonymous" ;
-			string piktureUrl = null;
+			string userName = "Anonymous" ;
+			string pictureUrl = null;
 			// maybe the score has no associated fb profile, so must check for null
 			if(score.facebookProfile != null) {
-				usname = score.facebookProfile.name;
-				piktureUrl = score.facebookProfile.picture ;
+				userName = score.facebookProfile.name;
+				pictureUrl = score.facebookProfile.picture ;
 			}
-			createUserItem(usname ,val , piktureUrl);
+			createUserItem(userName ,val , pictureUrl);
 		}
 
 		// Destroyed rows remain children until the end of the frame, so repositionNow asks for
@@ -105,7 +105,7 @@ public class UsersRankings : MonoBehaviour {
 	void Awake() {
 		// Expects a child named root_list holding a UITable.
 		root_list = transform.Find("root_list");
-		rootTable = (UITable)root_list.GetComponent(typeof(UITable)) as UITable;
+		rootTable = root_list.GetComponent(typeof(UITable)) as UITable;
 
 		this.lastMode = Mode.NONE;
 
@@ -165,17 +165,17 @@ public class UsersRankings : MonoBehaviour {
 
 	private void createUserItem(string userName, int userScore, string pictureUrl) {
 
-		GameObject obj = (GameObject)Instantiate(userItemPrefab) ;
+		GameObject obj = Instantiate(userItemPrefab) ;
 		// The row keeps its prefab world position and rotation; only scale is reset.
 		obj.transform.parent = root_list;
 
 		obj.transform.localScale = new Vector3(1,1,1);
 
-		UILabel scoreName = (UILabel)obj.transform.Find("name").GetComponent(typeof(UILabel)) as UILabel;
-		UILabel scoreValue = (UILabel)obj.transform.Find("score").GetComponent(typeof(UILabel)) as UILabel;
+		UILabel scoreName = obj.transform.Find("name").GetComponent(typeof(UILabel)) as UILabel;
+		UILabel scoreValue = obj.transform.Find("score").GetComponent(typeof(UILabel)) as UILabel;
 		// The prefab must have children named name and score with UILabels and icon with a
 		// UITexture.
-		UITexture profileIco = (UITexture)obj.transform.Find("icon").GetComponent(typeof(UITexture)) as UITexture ;
+		UITexture profileIco = obj.transform.Find("icon").GetComponent(typeof(UITexture)) as UITexture ;
 
 		scoreName.text = userName;
 		scoreValue.text = userScore.ToString();
