@@ -121,8 +121,8 @@ public class GameLeaderboardSocial : MonoBehaviour {
             LogLog.Warning("Linked success: Username=" + socialUser.GetUserName() + " fbname=" + (socialUser.facebookProfile == null));
 
             socService.GetFacebookProfile(BasicFacebookSocial.Instance.FbAccessToken, new App42GameCb((s) => {
-                var sos = (Social)s;
-                socialUser.SetFacebookProfile(sos.facebookProfile);
+                var profileSocial = (Social)s;
+                socialUser.SetFacebookProfile(profileSocial.facebookProfile);
 
                 LogLog.Log("Facebook profile success: UserId=" + socialUser.userName + " Username=" + socialUser.GetUserName() + " fbname=" + socialUser.facebookProfile.name + " token match=" + (BasicFacebookSocial.Instance.FbAccessToken == socialUser.facebookAccessToken));
 
@@ -447,24 +447,24 @@ public class GameLeaderboardSocial : MonoBehaviour {
                     string name = d["name"].ToString();
                     string pic = d["picture"].ToString();
                     LogLog.Log("look for name:" + name);
-                    foreach (Game.Score g1 in g.GetScoreList()) {
+                    foreach (Game.Score score in g.GetScoreList()) {
                         
-                        if (g1.GetUserName() == fb) {
-                            if (g1.facebookProfile == null) {
-                                g1.facebookProfile = new Game.Score.FacebookProfile(g1);
+                        if (score.GetUserName() == fb) {
+                            if (score.facebookProfile == null) {
+                                score.facebookProfile = new Game.Score.FacebookProfile(score);
                             }
 
                             // The profile id is set to the score's user name, which is the
                             // Facebook id the score was saved under.
-                            g1.facebookProfile.id = g1.GetUserName();
-                            g1.facebookProfile.name = name;
-                            g1.facebookProfile.picture = pic;
+                            score.facebookProfile.id = score.GetUserName();
+                            score.facebookProfile.name = name;
+                            score.facebookProfile.picture = pic;
                             LogLog.Log("set name=" + name + " and pic=" + pic);
                         }
                     }
                 }
-            } catch (Exception w) {
-                LogLog.Error("Unable to parse json:" + w.Message);
+            } catch (Exception e) {
+                LogLog.Error("Unable to parse json:" + e.Message);
             }
         }
     }
