@@ -70,7 +70,7 @@ public class LocalNotificationsManager : MonoSingleton<LocalNotificationsManager
             else
             {
                 // Below 5 lives, one notification is scheduled for when the lives are full again.
-                if (GameData.Get().PlayerLives.LivesCount < 5)
+                if (GameData.Get().PlayerLives.LivesCount < Constants.kMaximumConstantLivesCount)
                 {
                     ScheduleNotificationAfter(GetLifeRefillDelay(), Loc.Get("ELEMENTIX"),
                                                 Loc.Get("LIVES_RESTORED"), false);
@@ -204,13 +204,13 @@ public class LocalNotificationsManager : MonoSingleton<LocalNotificationsManager
     /// </summary>
     private int GetLifeRefillDelay()
     {
-        return RemoteConfig.Instance.LifeRefillTime * (5 - GameData.Get().PlayerLives.LivesCount);
+        return RemoteConfig.Instance.LifeRefillTime * (Constants.kMaximumConstantLivesCount - GameData.Get().PlayerLives.LivesCount);
     }
 
     private bool IsAllowedTime(double delay)
     {
         var time = DateTime.Now.AddSeconds(delay);
-        return time.Hour >= 8 && time.Hour < 20;
+        return time.Hour >= Constants.kPushLowerHourLimit && time.Hour < Constants.kPushHigherHourLimit;
     }
 
     /// <summary>
@@ -220,7 +220,7 @@ public class LocalNotificationsManager : MonoSingleton<LocalNotificationsManager
     private double GetAllowedDeltaTime(double delay)
     {
         var now = DateTime.Now.AddSeconds(delay);
-        var time = now.AddHours(now.Hour < 8 ? 8 - now.Hour + 1 : now.Hour >= 20 ? 24 - now.Hour + 8 + 1 : 0);
+        var time = now.AddHours(now.Hour < Constants.kPushLowerHourLimit ? Constants.kPushLowerHourLimit - now.Hour + 1 : now.Hour >= Constants.kPushHigherHourLimit ? Constants.kHoursInDay - now.Hour + Constants.kPushLowerHourLimit + 1 : 0);
 
         return (time - now).TotalSeconds;
     }
