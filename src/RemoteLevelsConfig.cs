@@ -227,17 +227,16 @@ public class RemoteLevelsConfig : MonoBehaviour
 
     public GameMap GetLevel(int levelId)
     {
-        string levelBuilded = string.Empty;
-        levelBuilded = PathToFile + GetLevelsFileName(levelId);
-        Debug.LogFormat("<color=yellow> path to file: {0} </color>", levelBuilded);
+        string levelPath = PathToFile + GetLevelsFileName(levelId);
+        Debug.LogFormat("<color=yellow> path to file: {0} </color>", levelPath);
 
-        if (!File.Exists(levelBuilded))
+        if (!File.Exists(levelPath))
         {
             return null;
         }
 
         Debug.LogFormat("Attempt to load level {0} from cache...", levelId + 1);
-        var levelStr = File.ReadAllText(levelBuilded);
+        var levelStr = File.ReadAllText(levelPath);
         return levelStr == null ? null : JsonConvert.DeserializeObject<GameMap>(levelStr);
     }
 
