@@ -58,7 +58,7 @@ public class DebriefingPopupView : BasePopupView
 	/// <summary>
 	/// Sized so the count-up takes about 1.5 seconds. A score of 3000 gives 2000 points per second.
 	/// </summary>
-	private int PtsPerSecond => Mathf.FloorToInt((float)LevelScore / 1.5f);
+	private int PtsPerSecond => Mathf.FloorToInt(LevelScore / 1.5f);
 
 	private int EarnedStarsCount { get; set; }
 
@@ -81,11 +81,11 @@ public class DebriefingPopupView : BasePopupView
 		if (m_IsScoreAnimated && !m_IsScoreAnimationWasShown)
 		{
 			SFX.YouWin();
-			if (m_AnimScore < (float)LevelScore)
+			if (m_AnimScore < LevelScore)
 			{
 				// At a fixedDeltaTime of 0.02 s, a score of 3000 grows by 40 per step and reaches
 				// 3000 after 75 steps. MoveTowards never overshoots LevelScore.
-				m_AnimScore = Mathf.MoveTowards(m_AnimScore, LevelScore, (float)PtsPerSecond * Time.fixedDeltaTime);
+				m_AnimScore = Mathf.MoveTowards(m_AnimScore, LevelScore, PtsPerSecond * Time.fixedDeltaTime);
 			}
 			else
 			{
@@ -145,8 +145,7 @@ public class DebriefingPopupView : BasePopupView
 		}
 		else if (!GameData.Get().PlayerLives.IsUserHasUnlimitedLives)
 		{
-			bool flag = GameData.Get().GetLevelStat(GameData.CurrentLevelId) != null;
-			if (flag)
+			if (GameData.Get().GetLevelStat(GameData.CurrentLevelId) != null)
 			{
 				UIViewManager.Instance.PrepareConfirmView(false, Loc.Get("ConfirmRestartOfCompletedLevelText"), delegate
 				{
@@ -201,8 +200,7 @@ public class DebriefingPopupView : BasePopupView
 		{
 			InputManager.Instance.AddButtonToDisabledList(m_ButtonNext);
 		}
-		bool isTutorialPassed = GameData.Get().IsTutorialPassed;
-		if (!isTutorialPassed)
+		if (!GameData.Get().IsTutorialPassed)
 		{
 			InputManager.Instance.AddButtonToDisabledList(m_ButtonRestart);
 		}
@@ -263,13 +261,13 @@ public class DebriefingPopupView : BasePopupView
 	public void ShowStatsInfoInDebugger()
 	{
 		GameMap currentMap = GameData.Get().GetCurrentMap();
-		Dictionary<EnemyType, int> dictionary = new Dictionary<EnemyType, int>();
+		Dictionary<EnemyType, int> enemyCounts = new Dictionary<EnemyType, int>();
 		// Counts every enemy, including Unknown ones, plus one for each distinct line-effector
 		// type rather than each effector.
-		int num = 0;
+		int obstaclesCount = 0;
 		if (currentMap.enemies != null)
 		{
-			num += currentMap.enemies.Length;
+			obstaclesCount += currentMap.enemies.Length;
 			Enemy[] enemies = currentMap.enemies;
 			for (int i = 0; i < enemies.Length; i++)
 			{
@@ -278,29 +276,29 @@ public class DebriefingPopupView : BasePopupView
 				{
 					continue;
 				}
-				if (dictionary.ContainsKey(enemy.type))
+				if (enemyCounts.ContainsKey(enemy.type))
 				{
-					dictionary[enemy.type]++;
+					enemyCounts[enemy.type]++;
 					continue;
 				}
-				dictionary.Add(enemy.type, 1);
+				enemyCounts.Add(enemy.type, 1);
 			}
 		}
-		Dictionary<MapLineEffectors, int> dictionary2 = new Dictionary<MapLineEffectors, int>();
+		Dictionary<MapLineEffectors, int> effectorCounts = new Dictionary<MapLineEffectors, int>();
 		MapLineEffectors[] effectors = currentMap.Effectors;
-		foreach (MapLineEffectors mapLineEffectors in effectors)
+		foreach (MapLineEffectors effector in effectors)
 		{
-			if (mapLineEffectors == MapLineEffectors.None)
+			if (effector == MapLineEffectors.None)
 			{
 				continue;
 			}
-			if (dictionary2.ContainsKey(mapLineEffectors))
+			if (effectorCounts.ContainsKey(effector))
 			{
-				dictionary2[mapLineEffectors]++;
+				effectorCounts[effector]++;
 				continue;
 			}
-			dictionary2.Add(mapLineEffectors, 1);
-			num++;
+			effectorCounts.Add(effector, 1);
+			obstaclesCount++;
 		}
 		Debug.Log("----------------------------------------------");
 		Debug.Log("----------------------------------------------");
@@ -310,14 +308,14 @@ public class DebriefingPopupView : BasePopupView
 		Debug.LogFormat("Time: {0:D9} sec", Mathf.FloorToInt(GameManager.Instance.GameTime));
 		Debug.LogFormat("Stars: {0}", LevelScore);
 		Debug.LogFormat("Width x Height: {0} x {1}", currentMap.width, currentMap.height);
-		Debug.LogFormat("Obstacles count: {0}", num);
-		foreach (KeyValuePair<EnemyType, int> item in dictionary)
+		Debug.LogFormat("Obstacles count: {0}", obstaclesCount);
+		foreach (KeyValuePair<EnemyType, int> item in enemyCounts)
 		{
 			Debug.LogFormat("Enemy type: {0} ; Count: {1} ", item.Key, item.Value);
 		}
-		foreach (KeyValuePair<MapLineEffectors, int> item2 in dictionary2)
+		foreach (KeyValuePair<MapLineEffectors, int> item in effectorCounts)
 		{
-			Debug.LogFormat("Line effector type: {0} ; Count: {1} ", item2.Key, item2.Value);
+			Debug.LogFormat("Line effector type: {0} ; Count: {1} ", item.Key, item.Value);
 		}
 		Debug.Log("----------------------------------------------");
 		Debug.Log("----------------------------------------------");
@@ -334,21 +332,21 @@ public class DebriefingPopupView : BasePopupView
 			return false;
 		}
 		int currentLevelId = GameData.CurrentLevelId;
-		int num = -1;
-		for (int num2 = ADS_LEVELS_LOW_LIMIT.Length - 1; num2 >= 0; num2--)
+		int tier = -1;
+		for (int i = ADS_LEVELS_LOW_LIMIT.Length - 1; i >= 0; i--)
 		{
-			if (currentLevelId >= ADS_LEVELS_LOW_LIMIT[num2])
+			if (currentLevelId >= ADS_LEVELS_LOW_LIMIT[i])
 			{
-				num = num2;
+				tier = i;
 				break;
 			}
 		}
-		if (num == -1)
+		if (tier == -1)
 		{
 			return false;
 		}
 		bool result = false;
-		switch (num)
+		switch (tier)
 		{
 		case 0:
 			// Ids 0-9 show an ad on one-based levels 3, 6 and 9.
