@@ -95,10 +95,10 @@ public class DetailedLifePanelView : MonoBehaviour, IPointerClickHandler, IEvent
 
 	private void PrepareForNonStandardScreen()
 	{
-		RectTransform component = background.GetComponent<RectTransform>();
+		RectTransform backgroundRect = background.GetComponent<RectTransform>();
 		// Moves the background down by the bottom safe-area inset. Screen.safeArea is in pixels,
 		// with its origin at the bottom-left.
-		component.anchoredPosition = new Vector3(0f, 0f - Screen.safeArea.yMin);
+		backgroundRect.anchoredPosition = new Vector3(0f, 0f - Screen.safeArea.yMin);
 	}
 
 	public void Show()
@@ -353,8 +353,7 @@ public class DetailedLifePanelView : MonoBehaviour, IPointerClickHandler, IEvent
 	{
 		// Below the maximum a refill countdown runs; at the maximum the free-life button is off
 		// and only the count is shown. The hearts redraw either way.
-		bool flag = GameData.Get().PlayerLives.LivesCount < GameData.Get().PlayerLives.MaxLivesCount;
-		if (flag)
+		if (GameData.Get().PlayerLives.LivesCount < GameData.Get().PlayerLives.MaxLivesCount)
 		{
 			CheckLifeRefillTimer();
 		}
@@ -362,9 +361,9 @@ public class DetailedLifePanelView : MonoBehaviour, IPointerClickHandler, IEvent
 		{
 			getForFreeBtnInteractable = false;
 			getForFreeBtn.Interactable = getForFreeBtnInteractable;
-			string message = Loc.Get("LIFES_CURRENT_COUNT");
-			string message2 = string.Format(message, GameData.Get().PlayerLives.LivesCount);
-			SetNewLifeMessage(message2);
+			string format = Loc.Get("LIFES_CURRENT_COUNT");
+			string message = string.Format(format, GameData.Get().PlayerLives.LivesCount);
+			SetNewLifeMessage(message);
 		}
 		heartsController.Display(GameData.Get().PlayerLives.LivesCount);
 	}
@@ -372,14 +371,14 @@ public class DetailedLifePanelView : MonoBehaviour, IPointerClickHandler, IEvent
 	private void CheckForAdTimer()
 	{
 		timeLeftToFreeLifeGet = GameData.Get().PlayerLives.TimeLeftToFreeLifeForAdGet;
-		bool flag = GameData.Get().PlayerLives.CanGetFreeLifeMethod(timeLeftToFreeLifeGet);
+		bool canGetFreeLife = GameData.Get().PlayerLives.CanGetFreeLifeMethod(timeLeftToFreeLifeGet);
 		// The free-life button needs an ended ad cooldown, no unlimited lives, and lives below the
 		// maximum.
-		getForFreeBtnInteractable = flag && !GameData.Get().PlayerLives.IsUserHasUnlimitedLives && GameData.Get().PlayerLives.LivesCount < GameData.Get().PlayerLives.MaxLivesCount;
+		getForFreeBtnInteractable = canGetFreeLife && !GameData.Get().PlayerLives.IsUserHasUnlimitedLives && GameData.Get().PlayerLives.LivesCount < GameData.Get().PlayerLives.MaxLivesCount;
 		getForFreeBtn.Interactable = getForFreeBtnInteractable;
 		bool promoted = false;
 		string caption = string.Empty;
-		if (!flag && !GameData.Get().PlayerLives.IsUserHasUnlimitedLives)
+		if (!canGetFreeLife && !GameData.Get().PlayerLives.IsUserHasUnlimitedLives)
 		{
 			// Shows only the Minutes and Seconds components, so 90 seconds reads 1 and 30.
 			caption = string.Format(Loc.Get("LIFES_FREE_FOR_AD_TIMER_BTN"), timeLeftToFreeLifeGet.Minutes, timeLeftToFreeLifeGet.Seconds);
