@@ -266,18 +266,18 @@ public class UIViewManager : MonoBehaviour
 
         IsBusy = true;
 
-        var screenType = screen.GetComponent<BasePopupView>();
+        var view = screen.GetComponent<BasePopupView>();
 
-        Debug.Log(string.Format("[UIViewManager::ShowScreen]. Show screen: {0}", screenType));
+        Debug.Log(string.Format("[UIViewManager::ShowScreen]. Show screen: {0}", view));
 
-        if (screenType == null)
+        if (view == null)
         {
             return;
         }
 
         // The push must come before the PrevScreen lookup. PrevScreen then means the screen that
         // was on top before this call, and OnHide's TopScreen means the new one.
-        m_UIScreenStack.Add(screenType);
+        m_UIScreenStack.Add(view);
         if (PrevScreen != null)
         {
             PrevScreen.Hide(OnHide);
@@ -296,27 +296,27 @@ public class UIViewManager : MonoBehaviour
             return;
         }
 
-        var type = screen.GetComponent<BasePopupView>();
+        var view = screen.GetComponent<BasePopupView>();
 
-        Debug.Log("[UIViewManager::HideScreen]. Of typ: " + type);
+        Debug.Log("[UIViewManager::HideScreen]. Of typ: " + view);
 
-        if (type == null)
+        if (view == null)
         {
             return;
         }
 
         // Only the top screen can be hidden; any other request is ignored.
-        if (type != TopScreen)
+        if (view != TopScreen)
         {
-            Debug.Log(type + " is not on top of screens stack!");
+            Debug.Log(view + " is not on top of screens stack!");
             return;
         }
 
         // A persistent screen drops the whole stack rather than popping one entry, and no OnHide
         // follows.
-        if (type.IsPersistent)
+        if (view.IsPersistent)
         {
-            type.Hide(null);
+            view.Hide(null);
             Clear();
         }
         else
@@ -325,8 +325,8 @@ public class UIViewManager : MonoBehaviour
                 m_DestroyAfterHideObj = screen;
             // The screen is removed before Hide runs, so the TopScreen that OnHide shows is the
             // one that was beneath it.
-            m_UIScreenStack.Remove(type);
-            type.Hide(OnHide);
+            m_UIScreenStack.Remove(view);
+            view.Hide(OnHide);
             IsBusy = true;
         }
         Debug.Log(this);
