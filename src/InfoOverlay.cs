@@ -100,8 +100,8 @@ public void show() {
 	gameObject.SetActive(true);
 	timeOnShow = 0f;
 
-	Animation anim00 = GetComponent<Animation>();
-	StartCoroutine(anim00.Play("wait_overlay_appear", false, () => {  }));
+	Animation anim = GetComponent<Animation>();
+	StartCoroutine(anim.Play("wait_overlay_appear", false, () => {  }));
 }
 
 
@@ -111,10 +111,10 @@ public void hide() {
 		return;
 	}
 
-	Animation anim00 = GetComponent<Animation>();
+	Animation anim = GetComponent<Animation>();
 
 
-	StartCoroutine(anim00.Play("wait_overlay_hide", false, () => { gameObject.SetActive(false);
+	StartCoroutine(anim.Play("wait_overlay_hide", false, () => { gameObject.SetActive(false);
 
 	requestedHide = false;
 	} ));

@@ -29,11 +29,11 @@ public class LevelButton : MonoBehaviour
     /// <summary>
     /// The checkmark is touched only when showCheckmark is set. The frame colour is always updated.
     /// </summary>
-    public void setPassed(bool flag)
+    public void setPassed(bool passed)
     {
         if (showCheckmark == true)
         {
-            if (flag == true)
+            if (passed == true)
             {
                 sprCheckmark.gameObject.SetActive(true);
             }
@@ -43,7 +43,7 @@ public class LevelButton : MonoBehaviour
             }
         }
 
-        if (flag == true)
+        if (passed == true)
         {
             sprFrame.color = passedColor;
         }

@@ -81,19 +81,19 @@ public class LevelButtonUI : MonoBehaviour {
 	/// DO_STEP_ANYWAY steps count. With none left, Finished is used.
 	/// </summary>
 	public int GetResolvedLevelIdForTutorial(){
-		TutorialStep passedTutStep = TutorialStep.Finished;
+		TutorialStep currentStep = TutorialStep.Finished;
 		List<TutorialStep> passedList = GameData.Get().tutorialSteps;
-		foreach (TutorialStep myCode in System.Enum.GetValues(typeof(TutorialStep))) {
-			bool notPassed = !passedList.Contains(myCode);
-			bool skipV = TutorialManager.DO_STEP_ANYWAY.Contains(myCode);
+		foreach (TutorialStep step in System.Enum.GetValues(typeof(TutorialStep))) {
+			bool notPassed = !passedList.Contains(step);
+			bool doAnyway = TutorialManager.DO_STEP_ANYWAY.Contains(step);
 			if(notPassed){
-				if(!GameData.Get().IsTutorialPassed || skipV){
-					passedTutStep = myCode;
+				if(!GameData.Get().IsTutorialPassed || doAnyway){
+					currentStep = step;
 					break;
 				}
 			}
 		}
-		return TutorialManager.GetLevelIdForCurrentStep(passedTutStep);
+		return TutorialManager.GetLevelIdForCurrentStep(currentStep);
 	}
 
 	public void SetUnlock(bool val){
