@@ -35,7 +35,7 @@ public class NoLivesView : BasePopupView
         if (!livesM.IsGotLives)
         {
             isTimerWasStarted = true;
-            TimerManager.Instance.AddListener(1, UpdateLivesInfo);
+            TimerManager.Instance.AddListener(updatePeriodSec, UpdateLivesInfo);
             UpdateLivesInfo(0);
         }
 
@@ -82,7 +82,7 @@ public class NoLivesView : BasePopupView
         // popup is on top.
         if (GameData.Get().PlayerLives.IsGotLives)
         {
-            TimerManager.Instance.RemoveListener(1, UpdateLivesInfo);
+            TimerManager.Instance.RemoveListener(updatePeriodSec, UpdateLivesInfo);
             isTimerWasStarted = false;
             GlobalActions.Instance.InvokeWithDelay(() =>
             {
@@ -119,7 +119,7 @@ public class NoLivesView : BasePopupView
     {
         if(isTimerWasStarted)
         {
-            TimerManager.Instance.RemoveListener(1, UpdateLivesInfo);
+            TimerManager.Instance.RemoveListener(updatePeriodSec, UpdateLivesInfo);
         }
         if(buttonTimerStarted)
         {

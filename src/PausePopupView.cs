@@ -73,8 +73,8 @@ public class PausePopupView : BasePopupView
         {
             if (!GameData.Get().PlayerLives.IsUserHasUnlimitedLives)
             {
-                bool playerStartedLevel = GameData.Get().GetLevelStat(GameData.CurrentLevelId) != null;
-                if (!playerStartedLevel)
+                bool levelPassedBefore = GameData.Get().GetLevelStat(GameData.CurrentLevelId) != null;
+                if (!levelPassedBefore)
                 {
                     UIViewManager.Instance.PrepareConfirmView(false, Loc.Get("ConfirmRestartText"), () =>
                     {
@@ -173,8 +173,7 @@ public class PausePopupView : BasePopupView
     {
         base.PreviewSetup();
 
-        bool tutorialPassed = GameData.Get().IsTutorialPassed;
-        if (!tutorialPassed)
+        if (!GameData.Get().IsTutorialPassed)
         {
             InputManager.Instance.AddButtonToDisabledList(m_RestartBtn, false);
         }
