@@ -98,10 +98,10 @@ public class DebugTools : MonoBehaviour
 		
 		// Each entry holds the time, the first letter of the log type and the message, e.g.
 		// "12.5:W:[aaaa00]text[-]".
-		string l = string.Format("{0:.##}:{1}:{2}\n\n" , Time.time , logType.ToString().Substring(0,1) , outLog );
+		string entry = string.Format("{0:.##}:{1}:{2}\n\n" , Time.time , logType.ToString().Substring(0,1) , outLog );
 
-		collectedLogs.Add( l );
-		logText += l ;
+		collectedLogs.Add( entry );
+		logText += entry ;
 		// logText is the concatenation of collectedLogs, so the oldest entry's length is exactly
 		// the prefix to cut.
 		if( collectedLogs.Count > logLinesLimit)
