@@ -150,6 +150,9 @@ namespace Tests
 			using (var game = Seeded("\"launches\":0"))
 			{
 				game.Start();
+				// Frames paced in real time until the zip's request reaches the server, as in a real run.
+				for (var wait = Stopwatch.StartNew(); !server.Requests.Contains("/levels.zip") && wait.Elapsed.TotalSeconds < 10; Thread.Sleep(16))
+					HostRuntime.RunFrame();
 				for (int frame = 0; frame < 300 && Commands.Find("NoInternet") == null; frame++)
 					HostRuntime.RunFrame();
 				Assert.NotNull(Commands.Find("NoInternet"));
@@ -404,6 +407,7 @@ namespace Tests
 			public void AnswerZip()
 			{
 				byte[] body = File.ReadAllBytes(m_Dir + "/levels.zip");
+				SpinWait.SpinUntil(() => m_Held != null, 10000); // the request is logged just before it is held
 				m_Held.Response.OutputStream.Write(body, 0, body.Length);
 				m_Held.Response.Close();
 			}
